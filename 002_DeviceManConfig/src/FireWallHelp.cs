@@ -1,0 +1,96 @@
+using System;
+using NetFwTypeLib;
+using System.Windows.Forms;
+namespace DeviceMan.Config
+{
+    public class FireWallHelp
+    {
+        public static void NetFwAddPorts(string name, int port, string protocol)
+        {
+            // Uses the late-bound Windows Firewall COM manager. Setting policy normally needs
+            // administrator rights, or the COM calls throw.
+            Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            Type objectTypeport = Type.GetTypeFromProgID("HNetCfg.FwOpenPort");
+            INetFwOpenPort netOPort = (INetFwOpenPort)Activator.CreateInstance(objectTypeport);
+            netOPort.Name = name;
+            netOPort.Port = port;
+            // Any protocol other than "TCP", in any case, falls through to UDP.
+            if (protocol.ToUpper() == "TCP")
+            {
+                netOPort.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP;
+            }
+            else
+            {
+                netOPort.Protocol = NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP;
+            }
+            netOPort.Scope = NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
+            netOPort.Enabled = true;
+            bool isExit = false;
+            // Compares COM object references, so a freshly created port never matches an existing
+            // entry and isExit stays false.
+            foreach (INetFwOpenPort tempPort in netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts)
+            {
+                if (netOPort == tempPort)
+                {
+                    isExit = true;
+                    break;
+                }
+            }
+            if (isExit)
+            {
+                MessageBox.Show("exist");
+            }
+            if (!isExit)
+            {
+                // Adding a port whose number and protocol already exist replaces that entry in the
+                // current profile.
+                netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts.Add(netOPort);
+            }
+
+        }
+        /// <summary>
+        /// 添加应用程序
+        /// </summary>
+        public static void NetFwAddApps(string name, string executablePath)
+        {
+            Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+
+            // Applications are keyed by ProcessImageFileName, so a second call with the same path
+            // overwrites the name and enabled state.
+            Type objectTypeApp = Type.GetTypeFromProgID("HNetCfg.FwAuthorizedApplication");
+            INetFwAuthorizedApplication netApp =
+                                   (INetFwAuthorizedApplication)Activator.CreateInstance(objectTypeApp);
+            netApp.Name = name;
+            netApp.ProcessImageFileName = executablePath;
+            netApp.Enabled = true;
+            netAuthApp.LocalPolicy.CurrentProfile.AuthorizedApplications.Add(netApp);
+        }
+        //删除端口
+        public static void NetFwDelApps(int port, string protocol)
+
+        {
+            Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            // Matching here ignores case, the same as the ToUpper check when adding, so ports
+            // added as "tcp" are removed as TCP.
+            if (string.Equals(protocol, "TCP", StringComparison.OrdinalIgnoreCase))
+            {
+                netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP);
+            }
+            else
+            {
+                netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP);
+            }
+        }
+        //删除应用
+        public static void NetFwDelApps(string executablePath)
+        {
+            Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            // Removal is by executable path only, and the name given when adding plays no part.
+            netAuthApp.LocalPolicy.CurrentProfile.AuthorizedApplications.Remove(executablePath);
+        }
+    }
+}

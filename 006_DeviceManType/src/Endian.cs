@@ -1,0 +1,12 @@
+using System;
+
+namespace DeviceMan.Type
+{
+    /// <summary>
+    /// Byte order chosen per call for GetBytes and SetBytes only.
+    /// </summary>
+    public enum Endian
+    {
+        LittleEndian, BigEndian
+    };
+}
