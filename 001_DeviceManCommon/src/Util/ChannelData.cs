@@ -1,0 +1,9 @@
+namespace DeviceMan.Common.Util
+{
+    /// <summary>
+    /// 通道参数
+    /// </summary>
+    public class ChannelData
+    {
+    }
+}
