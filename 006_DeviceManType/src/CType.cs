@@ -278,12 +278,12 @@ namespace DeviceMan.Type
         public override void ParseFromString(byte[] b, int offset, int size, string s)
         {
             // Splits on '|' only at bracket depth 1, so a name may itself contain a bracketed
-            // "[a|b]" part. With no brackets index and lindex are both -1 and the loop never runs.
+            // "[a|b]" part. Without a '[' the loop never runs.
             int index = s.IndexOf('[');
             int lindex = s.LastIndexOf(']');
             var Names = new System.Collections.Generic.List<string>();
             int nFlag = 0;
-            for (int i = index; i < lindex + 1; i++)
+            for (int i = index; index >= 0 && i < lindex + 1; i++)
             {
                 if (s[i] == '[')
                 {

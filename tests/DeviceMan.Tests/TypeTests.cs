@@ -60,6 +60,7 @@ namespace DeviceMan.Tests
             o.ParseFromString(".vals", "{7,8}", CObject.ValueState.Offline);
             o.ParseFromString("", "{Off,[]}", CObject.ValueState.Offline);
             o.ParseFromString(".mode", "Manual", CObject.ValueState.Offline);
+            o.ParseFromString(".flags", "T0|F1", CObject.ValueState.Offline);
             Assert.Equal(Text, o.GetString("", CObject.ValueState.Offline));
         }
     }
