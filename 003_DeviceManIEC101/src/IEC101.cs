@@ -27,6 +27,8 @@ namespace DeviceMan.IEC101
         public static int nSOEBufMaxRegCount = 0;
         public static int nCtrlRecBufMaxRegCount = 0;
         public static int nCtrlRecSizeRegCount = 0;
+        // 一帧ASDU 114/115最多操作的寄存器数（须容纳于一帧：L = 3+c+2a+ioa+2n <= 255）
+        public const int MAX_REG_OPERATE_COUNT = 120;
 
         /// <summary>
         /// Reads regCount registers starting at firstReg into dataBuf at offset. Returns 0 when all

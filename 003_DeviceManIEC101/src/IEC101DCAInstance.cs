@@ -343,6 +343,11 @@ namespace DeviceMan.IEC101
                                         _TaskStates[TIME_SNC].SubState = SUB_TS_REQ;
                                         _TaskStates[TIME_SNC].PollParam = param;
                                     }
+                                    else if (param.Step == (uint)ScanStep.PollReadDI)
+                                    {
+                                        _TaskStates[GENERAL_INVOKE].SubState = SUB_GI_REQ;
+                                        _TaskStates[GENERAL_INVOKE].PollParam = param;
+                                    }
 
                                     break;
                                 }
@@ -385,6 +390,11 @@ namespace DeviceMan.IEC101
                                 {
                                     _TaskStates[TIME_SNC].SubState = SUB_TS_IDLE;
                                     _TaskStates[TIME_SNC].PollParam = null;
+                                }
+                                else if (param.Step == (uint)ScanStep.PollReadDI)
+                                {
+                                    _TaskStates[GENERAL_INVOKE].SubState = SUB_GI_IDLE;
+                                    _TaskStates[GENERAL_INVOKE].PollParam = null;
                                 }
                             }
                             tt.FireTaskDone();
@@ -508,6 +518,20 @@ namespace DeviceMan.IEC101
                         {
                             _UserTaskQueue.Peek().ReqProg = TaskItem.Progress.IDLE;
                         }
+                        continue;
+                    }
+                    else if (_TaskStates[GENERAL_INVOKE].SubState == SUB_GI_REQ)
+                    {
+                        // 召唤遥信：发送总召唤
+                        _TaskStates[GENERAL_INVOKE].SubState = SUB_GI_WAIT_RES;
+                        ctx.SubState = SUB_LR_WAIT_USER_DATA;
+                        AddReqItem(t, new IEC101PollParam((uint)ScanStep.PollGI), true);
+                    }
+                    else if (_TaskStates[GENERAL_INVOKE].SubState == SUB_GI_IDLE && _TaskStates[GENERAL_INVOKE].PollParam != null)
+                    {
+                        // 总召唤终止，遥信已读到
+                        _TaskStates[GENERAL_INVOKE].PollParam = null;
+                        _UserTaskQueue.Peek().ReqProg = TaskItem.Progress.DONE;
                         continue;
                     }
                     break;
@@ -2006,8 +2030,6 @@ namespace DeviceMan.IEC101
             }
             else
             {
-                // Read tasks are also passed to base.AddTask, besides being queued here.
-                AddTask(task);
                 _UserTaskQueue.Enqueue(task);
             }
         }
@@ -2049,9 +2071,9 @@ namespace DeviceMan.IEC101
             // the callback reports ERROR.
             if (hisSOEHead.MaxBufCount > 0 && hisSOEHead.Count > 0 && hisSOEHead.First >= 0 && hisSOEHead.First < hisSOEHead.MaxBufCount)
             {
-                // The global record limit is set from this header's record count, which sizes the
-                // window the reads below are clamped to.
-                CObjectPool.MaxSOECount = hisSOEHead.Count;
+                // The global record limit is set from this header's buffer size, which sizes the
+                // window the reads below are clamped to, so every slot up to MaxBufCount is mapped.
+                CObjectPool.MaxSOECount = hisSOEHead.MaxBufCount;
                 nHisSOERegCount = (System.Runtime.InteropServices.Marshal.SizeOf(typeof(TSOEHead)) +
                     CObjectPool.MaxSOECount * System.Runtime.InteropServices.Marshal.SizeOf(typeof(TSOE_dev))) / 2;
                 SysDataHelper.nSOEBufMaxRegCount = nHisSOERegCount;
@@ -2125,7 +2147,7 @@ namespace DeviceMan.IEC101
             int maxReadCount = hisCtrlRecHead.MaxBufCount / recSize;
             if (hisCtrlRecHead.MaxBufCount > 0 && hisCtrlRecHead.Count > 0 && hisCtrlRecHead.First >= 0 && hisCtrlRecHead.First < hisCtrlRecHead.MaxBufCount)
             {
-                CObjectPool.MaxCtrlRecCount = hisCtrlRecHead.Count;
+                CObjectPool.MaxCtrlRecCount = hisCtrlRecHead.MaxBufCount;
                 nHisCtrlRecRegCount = (System.Runtime.InteropServices.Marshal.SizeOf(typeof(TCtrlRecHead)) +
                     CObjectPool.MaxCtrlRecCount * System.Runtime.InteropServices.Marshal.SizeOf(typeof(TCtrlRec_dev))) / 2;
                 SysDataHelper.nCtrlRecBufMaxRegCount = nHisCtrlRecRegCount;
@@ -2267,7 +2289,8 @@ namespace DeviceMan.IEC101
 
         /// <summary>
         /// The values are distinct bits so that OnCreateReq can test them with a mask. PollReadDI
-        /// has no branch in OnCreateReq, and PollReadAI is not used in the code shown.
+        /// is carried out as a general interrogation (PollGI), and PollReadAI is not used in the
+        /// code shown.
         /// </summary>
         private enum ScanStep : uint
         {

@@ -13,7 +13,9 @@ namespace DeviceMan.Type
         public enum ValueState
         {
             Offline = 0,
-            Online = 1
+            Online = 1,
+            SV_VALUE = Offline,     // 下发到设备的值
+            DEV_VALUE = Online      // 从设备读回的值
         }
         
         private System.Guid _Id = System.Guid.Empty;

@@ -7,6 +7,7 @@ namespace DeviceMan.Type
     /// </summary>
     public enum Endian
     {
-        LittleEndian, BigEndian
+        LittleEndian, BigEndian,
+        AA_BB = BigEndian   // 高字节在前（IEC101寄存器数据）
     };
 }
