@@ -1379,13 +1379,17 @@ namespace DeviceMan.Management
                             bool chkvalue = Convert.ToBoolean(chkcell.Value);
                             if (chkvalue == true)
                             {
-                                for (int j = 0; j < dataGridView2.Rows.Count; j++)
+                                for (int j = dataGridView2.Rows.Count - 1; j >= 0; j--)
                                 {
                                     // A template row is matched to a checked row when both Id
                                     // (cell 1) and Name (cell 2) are equal. Matches turn green,
-                                    // and other rows stay hidden unless already green.
+                                    // and other rows stay hidden unless already green. A match
+                                    // becomes the current row (the binding position, which
+                                    // Mono never lets be hidden); the rows above it are hidden
+                                    // after it, as the loop runs upwards.
                                     if (dataGridView2.Rows[j].Cells[1].Value.ToString() == dataGridView1.Rows[i].Cells[1].Value.ToString() && dataGridView2.Rows[j].Cells[2].Value.ToString() == dataGridView1.Rows[i].Cells[2].Value.ToString())
                                     {
+                                        dataGridView2.CurrentCell = dataGridView2.Rows[j].Cells[1];
                                         dataGridView2.Rows[j].DefaultCellStyle.BackColor = Color.LightGreen;
                                         dataGridView2.Rows[j].Visible = true;
                                     }
@@ -1409,7 +1413,7 @@ namespace DeviceMan.Management
                         string message = new SelectLanguage11().getMsg_MessageBox("MgbxSaveDoneMg", "CreateNewUserDataWindow");
                         string Caption = new SelectLanguage11().getMsg_MessageBox("MgbxReadingInfoTitle_Info", "CreateNewUserDataWindow");
                         MessageBoxEx.Show(this, message, Caption, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);                       
-                        System.Diagnostics.Process.Start("explorer.exe", toDirectoryPath);                       
+                        System.Diagnostics.Process.Start("explorer.exe", Path.GetFullPath(toDirectoryPath));                       
                     }
                 }
                 HiddPicLoading();

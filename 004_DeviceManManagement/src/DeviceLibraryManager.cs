@@ -221,7 +221,7 @@ namespace DeviceMan.Management
                         // The file system is changed first and the tree node is removed only
                         // afterwards. If the delete throws, the tree is left as it was.
                         DeleteFolder(treeView1.SelectedNode.FullPath);
-                        treeView1.Nodes.Remove(treeView1.SelectedNode);
+                        treeView1.SelectedNode.Remove();
                         // Remembers the parent device so that a later refresh expands it again.
                         this.isSelectNodes = treeView1.SelectedNode.Parent.Text;
                         this.treeView1.SelectedNode = treeView1.SelectedNode.Parent;
@@ -247,7 +247,7 @@ namespace DeviceMan.Management
                         }
 
                         DeleteFolder(treeView1.SelectedNode.FullPath);
-                        treeView1.Nodes.Remove(treeView1.SelectedNode);
+                        treeView1.SelectedNode.Remove();
                     }
                 }
                 else
@@ -303,10 +303,10 @@ namespace DeviceMan.Management
                     }
                     else
                     {
-                        DeleteFolder(file);
+                        DeleteFolders(file);
                     }
                 }
-                Directory.Delete(dir);
+                Directory.Delete(dirPath);
             }
             catch
             {
@@ -342,7 +342,7 @@ namespace DeviceMan.Management
                     }
                     else
                     {
-                        DeleteFolder(file);
+                        DeleteFolders(file);
                     }
                 }
                 Directory.Delete(dir);
@@ -378,12 +378,14 @@ namespace DeviceMan.Management
             {
                 return;
             }
+            // Mono's dialog gives the path with "/"; the code below splits it at "\".
+            ofd.FileName = ofd.FileName.Replace('/', '\\');
             treeView2.Nodes.Clear();
             // The dialog returns a file, so the import tree is rooted at that file's folder. The
             // chosen file's siblings and subfolders are shown in that tree.
             DirectoryInfo dirInfo = new DirectoryInfo(ofd.FileName);
             string dirPath = dirInfo.Parent.FullName;
-            string dirName = dirPath.Substring(dirPath.LastIndexOf("\\") + 1);
+            string dirName = Path.GetFileName(dirPath);
             // dirName is empty only when the file sits in a drive root. For example, the parent of
             // "C:\x.db3" is "C:\", and the text after its last backslash is "".
             if (dirName != "")
@@ -585,7 +587,7 @@ namespace DeviceMan.Management
                 // Runs after either branch of the copy. DeleteFolders falls back to deleting a
                 // file when the source is not a folder.
                 DeleteFolders(source);
-                treeView2.Nodes.Remove(treeView2.SelectedNode);
+                treeView2.SelectedNode.Remove();
                 this.GetBindTreeView();
                 ExpandTreeViewNode(treeView1, isSelectNodes);
             }
@@ -600,23 +602,23 @@ namespace DeviceMan.Management
                 if (len == 3)//本地选择的是数据库文件,拷到数据库文件的设备下
                 {
                     destination = destination.Substring(0, destination.LastIndexOf("\\") + 1);
-                    CopyDir(source, destination);
+                    CopyDir_Del(source, destination);
                 }
                 if (len == 2 && n < 0)//本地选择的是设备名,拷到文件夹下
                 {
-                    CopyDir(source, destination);
+                    CopyDir_Del(source, destination);
                 }
                 if (len == 1)//本地选择的是Devices
                 {
-                    CopyDirectory(source, destination + "\\" + treeView2.SelectedNode.Text);
+                    CopyDirectory_Del(source, destination + "\\" + treeView2.SelectedNode.Text);
                 }
                 if (len == 2 && n >= 0)//本地选择的是数据库文件,拷到数据库文件的设备下
                 {
                     destination = destination.Substring(0, destination.LastIndexOf("\\"));
-                    CopyDirectory(source, destination + "\\" + treeView2.SelectedNode.Text);
+                    CopyDirectory_Del(source, destination + "\\" + treeView2.SelectedNode.Text);
                 }
-                // When a whole folder is selected, this branch only copies; the source stays where
-                // it is.
+                // When a whole folder is selected, its files are moved: the *_Del copies delete each
+                // source file and its import node.
                 this.GetBindTreeView();
                 ExpandTreeViewNode(treeView1, isSelectNodes);
 
@@ -799,7 +801,7 @@ namespace DeviceMan.Management
                             DeleteFolders(file);
                             // The node is looked up by file name under the import roots. When a
                             // root is left with no children, its folder is deleted too.
-                            DeletTreeViewNode(treeView2, file.Substring(file.LastIndexOf("\\") + 1), srcPath);
+                            DeletTreeViewNode(treeView2, Path.GetFileName(file), srcPath);
                             MessageBoxEx.Show(this,Mgbxstr,
                                 str1, MessageBoxButtons.OK,
                                 MessageBoxIcon.Asterisk);
@@ -808,7 +810,7 @@ namespace DeviceMan.Management
                         {
                             File.Copy(file, aimPath + Path.GetFileName(file), true);
                             DeleteFolders(file);
-                            DeletTreeViewNode(treeView2, file.Substring(file.LastIndexOf("\\") + 1), srcPath);
+                            DeletTreeViewNode(treeView2, Path.GetFileName(file), srcPath);
                             MessageBoxEx.Show(this, Mgbxstr,
                                 str1, MessageBoxButtons.OK,
                                 MessageBoxIcon.Asterisk);
@@ -851,7 +853,7 @@ namespace DeviceMan.Management
                     {
                         File.Copy(fileSystemInfo.FullName, destinationFileName);
                         DeleteFolders(fileSystemInfo.FullName);
-                        DeletTreeViewNode(treeView2, fileSystemInfo.FullName.Substring(fileSystemInfo.FullName.LastIndexOf("\\") + 1), sourcePath);
+                        DeletTreeViewNode(treeView2, fileSystemInfo.Name, sourcePath);
                         // RemoveByKey matches node Name, which GetFileInfo never sets, so this
                         // call finds nothing to remove.
                         treeView2.Nodes.RemoveByKey(fileSystemInfo.FullName);
@@ -877,7 +879,7 @@ namespace DeviceMan.Management
                     {
                         File.Copy(fileSystemInfo.FullName, destinationFileName);
                         DeleteFolders(fileSystemInfo.FullName);
-                        DeletTreeViewNode(treeView2, fileSystemInfo.FullName.Substring(fileSystemInfo.FullName.LastIndexOf("\\") + 1), sourcePath);
+                        DeletTreeViewNode(treeView2, fileSystemInfo.Name, sourcePath);
                     }
                     else
                     {
