@@ -2064,9 +2064,9 @@ namespace DeviceMan.IEC101
             task.IgnoreAnyError = ignoreError;
             int nHead = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TSOEHead));
             int recSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TSOE_dev));
-            // maxReadCount is the number of whole records in the device buffer, which is the
-            // largest number of records that can be read before the address has to wrap.
-            int maxReadCount = hisSOEHead.MaxBufCount / recSize;
+            // maxReadCount is the number of records one read takes, at least one, so that a
+            // buffer smaller than one record in bytes still moves the loop on.
+            int maxReadCount = Math.Max(1, hisSOEHead.MaxBufCount / recSize);
             // A buffer size, count and start index that are not consistent produce no reads, and
             // the callback reports ERROR.
             if (hisSOEHead.MaxBufCount > 0 && hisSOEHead.Count > 0 && hisSOEHead.First >= 0 && hisSOEHead.First < hisSOEHead.MaxBufCount)
@@ -2144,7 +2144,7 @@ namespace DeviceMan.IEC101
             task.IgnoreAnyError = ignoreError;
             int nHead = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TCtrlRecHead));
             int recSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TCtrlRec_dev));
-            int maxReadCount = hisCtrlRecHead.MaxBufCount / recSize;
+            int maxReadCount = Math.Max(1, hisCtrlRecHead.MaxBufCount / recSize);
             if (hisCtrlRecHead.MaxBufCount > 0 && hisCtrlRecHead.Count > 0 && hisCtrlRecHead.First >= 0 && hisCtrlRecHead.First < hisCtrlRecHead.MaxBufCount)
             {
                 CObjectPool.MaxCtrlRecCount = hisCtrlRecHead.MaxBufCount;

@@ -71,7 +71,8 @@ namespace DeviceMan.Tests
             var done = new ManualResetEventSlim();
             TaskItem task = null;
             int frames = 0;
-            start(r => { task = (TaskItem)r; frames = _Dev.FrameCount; done.Set(); });
+            // Started on its own thread, so that a job that never returns fails the test.
+            new Thread(() => start(r => { task = (TaskItem)r; frames = _Dev.FrameCount; done.Set(); })) { IsBackground = true }.Start();
             Assert.True(done.Wait(10000), "job did not end");
             // The master dequeues the task after the callback; its next frame shows it is done with it.
             SpinWait.SpinUntil(() => _Dev.FrameCount > frames, 2000);
@@ -152,16 +153,16 @@ namespace DeviceMan.Tests
         [Fact]
         public void ReadSOEHead_and_ReadHisSOE_bring_the_device_history_across_its_wrap()
         {
-            // 12-slot ring buffer: the 4 newest events are in slots 10, 11, 0 and 1
-            for (int i = 0; i < 12; i++)
-                _DevPool.HisSOE.Add(new TSOE { Point = i, State = i % 2, Time = T0.AddMinutes(i) });
-            _DevPool.HisSOEHead.First = 10; _DevPool.HisSOEHead.Count = 4; _DevPool.HisSOEHead.MaxBufCount = 12;
+            // 8-slot ring buffer (fewer slots than a record's bytes): the 4 newest events are in slots 6, 7, 0 and 1
+            for (int i = 0; i < 8; i++)
+                _DevPool.HisSOE.Add(new TSOE { Point = i + 4, State = i % 2, Time = T0.AddMinutes(i + 4) });
+            _DevPool.HisSOEHead.First = 6; _DevPool.HisSOEHead.Count = 4; _DevPool.HisSOEHead.MaxBufCount = 8;
 
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.ReadSOEHead(false, cb)).ReqProg);
-            Assert.Equal(10, _Pool.HisSOEHead.First);
+            Assert.Equal(6, _Pool.HisSOEHead.First);
             Assert.Equal(4, _Pool.HisSOEHead.Count);
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.ReadHisSOE(false, _Pool.HisSOEHead, cb)).ReqProg);
-            Assert.Equal(new[] { 10, 11, 0, 1 }, _Pool.HisSOE.Select(s => s.Point));
+            Assert.Equal(new[] { 10, 11, 4, 5 }, _Pool.HisSOE.Select(s => s.Point));
             Assert.Equal(new[] { 0, 1, 0, 1 }, _Pool.HisSOE.Select(s => s.State));
             Assert.Equal(T0.AddMinutes(11), _Pool.HisSOE[1].Time);
         }
