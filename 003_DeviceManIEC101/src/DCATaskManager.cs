@@ -258,8 +258,8 @@ namespace DeviceMan.IEC101
                     }
                     return true;
                 }
-                else
-                    return false;
+                buf[0] = 0;
+                return false;
             }
             else if (buf[0] == 0x68 && buf[1] == buf[2])
             {
@@ -289,6 +289,8 @@ namespace DeviceMan.IEC101
                     return true;
                 }
             }
+            else if (buf[0] == 0x68)
+                buf[0] = 0;
             return false;
         }
     }

@@ -1109,9 +1109,7 @@ namespace DeviceMan.IEC101
                                             continue;
                                         }
 
-                                        // The value is read as unsigned. For example, 0xFF 0xFF
-                                        // becomes 65535.0, not -1.
-                                        int xV = res.infoData[len] + res.infoData[len + 1] * 256;
+                                        int xV = (short)(res.infoData[len] + res.infoData[len + 1] * 256);
 
                                         _Pool.SetAIValue(ai, (float)xV);
 
@@ -1142,7 +1140,7 @@ namespace DeviceMan.IEC101
                                             continue;
                                         }
 
-                                        int xV = res.infoData[len] + res.infoData[len + 1] * 256;
+                                        int xV = (short)(res.infoData[len] + res.infoData[len + 1] * 256);
 
                                         _Pool.SetAIValue(ai, (float)xV);
 
@@ -2064,9 +2062,8 @@ namespace DeviceMan.IEC101
             task.IgnoreAnyError = ignoreError;
             int nHead = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TSOEHead));
             int recSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TSOE_dev));
-            // maxReadCount is the number of records one read takes, at least one, so that a
-            // buffer smaller than one record in bytes still moves the loop on.
-            int maxReadCount = Math.Max(1, hisSOEHead.MaxBufCount / recSize);
+            // maxReadCount is the number of records one read takes: as many as fit one frame.
+            int maxReadCount = SysDataHelper.MAX_REG_OPERATE_COUNT * 2 / recSize;
             // A buffer size, count and start index that are not consistent produce no reads, and
             // the callback reports ERROR.
             if (hisSOEHead.MaxBufCount > 0 && hisSOEHead.Count > 0 && hisSOEHead.First >= 0 && hisSOEHead.First < hisSOEHead.MaxBufCount)
@@ -2144,7 +2141,7 @@ namespace DeviceMan.IEC101
             task.IgnoreAnyError = ignoreError;
             int nHead = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TCtrlRecHead));
             int recSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(TCtrlRec_dev));
-            int maxReadCount = Math.Max(1, hisCtrlRecHead.MaxBufCount / recSize);
+            int maxReadCount = SysDataHelper.MAX_REG_OPERATE_COUNT * 2 / recSize;
             if (hisCtrlRecHead.MaxBufCount > 0 && hisCtrlRecHead.Count > 0 && hisCtrlRecHead.First >= 0 && hisCtrlRecHead.First < hisCtrlRecHead.MaxBufCount)
             {
                 CObjectPool.MaxCtrlRecCount = hisCtrlRecHead.MaxBufCount;

@@ -8,9 +8,9 @@
 // (+ ACTTERM on execute, which sets DOData[i].State); set-point (48) sets AOData[i].Value; register
 // read (114) -> 42 and write (115), served by SysDataHelper.ReadSysData/WriteSysData on the pool's
 // DEV_VALUE copy, SOE and control-record history included. An unknown point or register range gets
-// a negative confirmation (PN); an unknown type gets cause 44. Frames for another link address, or
-// with a bad checksum, get no reply, and so does everything while Silent is set. The register-window
-// sizes are SysDataHelper's statics, which the master sets from a pool of the same layout.
+// a negative confirmation (PN). Frames for another link address, or with a bad checksum, get no
+// reply, and so does everything while Silent is set. The register-window sizes are SysDataHelper's
+// statics, which the master sets from a pool of the same layout.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -115,7 +115,6 @@ namespace DeviceMan.Stubs
                     if (_Class1.Count == 0) SendFixed(9);
                     else SendVariable(_Class1.Dequeue());
                     break;
-                case 11: SendFixed(9); break;                   // 二级数据：无
                 case 3:                                         // 用户数据
                     if (!isShort) OnAsdu(fr, 5 + _A);
                     SendFixed(0);
@@ -140,8 +139,7 @@ namespace DeviceMan.Stubs
                 case IEC101Frame.C_CS_NA_1:
                 {
                     int t = info + _Ioa, ms = fr[t] + fr[t + 1] * 256;
-                    try { Clock = new DateTime(fr[t + 6] % 100 + 2000, fr[t + 5] & 0x0F, fr[t + 4] & 0x1F, fr[t + 3] & 0x1F, fr[t + 2] & 0x3F, ms / 1000, ms % 1000); }
-                    catch (ArgumentException) { Queue(type, 1, IEC101Frame.Cot_Actcon, true, data); break; }
+                    Clock = new DateTime(fr[t + 6] % 100 + 2000, fr[t + 5] & 0x0F, fr[t + 4] & 0x1F, fr[t + 3] & 0x1F, fr[t + 2] & 0x3F, ms / 1000, ms % 1000);
                     Queue(type, 1, IEC101Frame.Cot_Actcon, false, data);
                     break;
                 }
@@ -161,7 +159,7 @@ namespace DeviceMan.Stubs
                 {
                     int pt = ioa - Pool.IEC101AOInfoAddr;
                     bool bad = pt < 0 || pt >= Pool.AOData.Count;
-                    if (!bad) Pool.AOData[pt].Value = data[_Ioa] + data[_Ioa + 1] * 256;
+                    if (!bad) Pool.AOData[pt].Value = (short)(data[_Ioa] + data[_Ioa + 1] * 256);
                     Queue(type, 1, IEC101Frame.Cot_Actcon, bad, data);
                     break;
                 }
@@ -180,9 +178,6 @@ namespace DeviceMan.Stubs
                     Queue(type, vsq, IEC101Frame.Cot_Actcon, bad, data);
                     break;
                 }
-                default:
-                    Queue(type, vsq, IEC101Frame.Cot_InvalidASDUType, true, data);
-                    break;
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using DeviceMan.Common;
+using DeviceMan.Common.Util;
 using DeviceMan.IEC101;
 using DeviceMan.Stubs;
 using DeviceMan.Type;
@@ -16,6 +17,7 @@ namespace DeviceMan.Tests
     {
         readonly CObjectPool _Pool = NewPool(), _DevPool = NewPool();
         readonly IEC101Device _Dev;
+        readonly Line _Line;
         readonly IEC101DCAInstance _Master;
         readonly List<byte[]> _Frames = new List<byte[]>();
 
@@ -26,11 +28,36 @@ namespace DeviceMan.Tests
             _DevPool.CounterData[0] = 123456; _DevPool.CounterData[1] = 7;
             _Dev = new IEC101Device(_DevPool);
             _Dev.FrameReceived += f => { lock (_Frames) _Frames.Add(f); };
-            _Master = new IEC101DCAInstance(_Dev, _Pool, 1, 1, 2);
+            _Line = new Line(_Dev);
+            _Master = new IEC101DCAInstance(_Line, _Pool, 1, 1, 2);
             _Master.Run();
         }
 
         public void Dispose() { _Master.Dispose(); }
+
+        // The serial line between master and device; it flips one bit of the next reply of a given kind.
+        class Line : IChannel
+        {
+            readonly IEC101Device _Dev;
+            public volatile int FlipStart = -1, FlipIndex;
+            public Line(IEC101Device dev) { _Dev = dev; }
+            public ChannelData CommParams { get { return null; } }
+            public bool IsOpen { get { return _Dev.IsOpen; } }
+            public bool Open() { return _Dev.Open(); }
+            public bool Close() { return _Dev.Close(); }
+            public void Init() { }
+            public void ClearRxBuf() { _Dev.ClearRxBuf(); }
+            public void ClearTxBuf() { _Dev.ClearTxBuf(); }
+            public void Dispose() { _Dev.Dispose(); }
+            public int PeekBytes(byte[] bytes, int offset, int count) { return _Dev.PeekBytes(bytes, offset, count); }
+            public int WriteBytes(byte[] bytes, int offset, int count) { return _Dev.WriteBytes(bytes, offset, count); }
+            public int ReadBytes(byte[] bytes, int offset, int count)
+            {
+                int n = _Dev.ReadBytes(bytes, offset, count);
+                if (n > FlipIndex && bytes[offset] == FlipStart) { bytes[offset + FlipIndex] ^= 1; FlipStart = -1; }
+                return n;
+            }
+        }
 
         static CObjectPool NewPool()
         {
@@ -93,9 +120,10 @@ namespace DeviceMan.Tests
         [Fact]
         public void Polling_fills_DI_AI_and_counters_from_the_device()
         {
+            _DevPool.AIData[1] = -500;
             Assert.True(Polled());
             Assert.Equal(new[] { -1, 0, -1, -1 }, _Pool.DIData.Select(d => d.Value));
-            Assert.Equal(30000f, _Pool.AIData[2]);
+            Assert.Equal(new[] { 100f, -500f, 30000f }, _Pool.AIData);
             Assert.Equal(123456L, _Pool.CounterData[0]);
         }
 
@@ -124,9 +152,9 @@ namespace DeviceMan.Tests
         [Fact]
         public void AOCtrl_sets_the_device_setpoint()
         {
-            _Pool.AOData[1].Value = 1234;
+            _Pool.AOData[1].Value = -100;
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.AOCtrl(new List<TAOStru> { new TAOStru { Point = 1 } }, false, cb)).ReqProg);
-            Assert.Equal(1234, _DevPool.AOData[1].Value);
+            Assert.Equal(-100, _DevPool.AOData[1].Value);
             Assert.Equal(0, _DevPool.AOData[0].Value);
         }
 
@@ -134,16 +162,19 @@ namespace DeviceMan.Tests
         public void WriteUserData_then_ReadUserData_carry_a_value_to_the_device_and_back()
         {
             var ap = new List<BaseDCAInstance.AccessParam> { new BaseDCAInstance.AccessParam { ObjCatalog = BaseDCAInstance.Catalog.PUB_PARA, ObjIndex = 1 } };
-            Set(_Pool.PubPara[1], 0x12345678, CObject.ValueState.SV_VALUE);
+            Set(_Pool.PubPara[1], 0x12345678, CObject.ValueState.Offline);
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.WriteUserData(ap, false, cb)).ReqProg);
-            Assert.Equal(0x12345678, Get(_DevPool.PubPara[1], CObject.ValueState.DEV_VALUE));
-            Assert.Equal(0, Get(_DevPool.PubPara[0], CObject.ValueState.DEV_VALUE));
+            // the register data goes out high byte first
+            byte[] w = Sent(IEC101Frame.ASDU_WriteSetting).Single();
+            Assert.Equal(new byte[] { 0x12, 0x34, 0x56, 0x78 }, w.Skip(12).Take(w.Length - 14));
+            Assert.Equal(0x12345678, Get(_DevPool.PubPara[1], CObject.ValueState.Online));
+            Assert.Equal(0, Get(_DevPool.PubPara[0], CObject.ValueState.Online));
 
-            Set(_DevPool.PubPara[1], -5, CObject.ValueState.DEV_VALUE);
+            Set(_DevPool.PubPara[1], -5, CObject.ValueState.Online);
             int calls = 0;
             var t = Job(cb => _Master.ReadUserData(ap, false, false, r => { calls++; cb(r); }));
             Assert.Equal(TaskItem.Progress.DONE, t.ReqProg);
-            Assert.Equal(-5, Get(_Pool.PubPara[1], CObject.ValueState.DEV_VALUE));
+            Assert.Equal(-5, Get(_Pool.PubPara[1], CObject.ValueState.Online));
             Thread.Sleep(50);
             Assert.Equal(1, calls);
         }
@@ -153,33 +184,35 @@ namespace DeviceMan.Tests
         [Fact]
         public void ReadSOEHead_and_ReadHisSOE_bring_the_device_history_across_its_wrap()
         {
-            // 8-slot ring buffer (fewer slots than a record's bytes): the 4 newest events are in slots 6, 7, 0 and 1
-            for (int i = 0; i < 8; i++)
-                _DevPool.HisSOE.Add(new TSOE { Point = i + 4, State = i % 2, Time = T0.AddMinutes(i + 4) });
-            _DevPool.HisSOEHead.First = 6; _DevPool.HisSOEHead.Count = 4; _DevPool.HisSOEHead.MaxBufCount = 8;
+            // 300-slot ring buffer: the 40 newest events are in slots 290 to 299 and 0 to 29, more than one frame carries
+            for (int i = 0; i < 300; i++)
+                _DevPool.HisSOE.Add(new TSOE { Point = i % 256, State = i % 2, Time = T0.AddMinutes(i) });
+            _DevPool.HisSOEHead.First = 290; _DevPool.HisSOEHead.Count = 40; _DevPool.HisSOEHead.MaxBufCount = 300;
 
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.ReadSOEHead(false, cb)).ReqProg);
-            Assert.Equal(6, _Pool.HisSOEHead.First);
-            Assert.Equal(4, _Pool.HisSOEHead.Count);
+            Assert.Equal(290, _Pool.HisSOEHead.First);
+            Assert.Equal(40, _Pool.HisSOEHead.Count);
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.ReadHisSOE(false, _Pool.HisSOEHead, cb)).ReqProg);
-            Assert.Equal(new[] { 10, 11, 4, 5 }, _Pool.HisSOE.Select(s => s.Point));
-            Assert.Equal(new[] { 0, 1, 0, 1 }, _Pool.HisSOE.Select(s => s.State));
-            Assert.Equal(T0.AddMinutes(11), _Pool.HisSOE[1].Time);
+            var slots = Enumerable.Range(290, 40).Select(i => i % 300).ToList();
+            Assert.Equal(slots.Select(i => T0.AddMinutes(i)), _Pool.HisSOE.Select(s => s.Time));
+            Assert.Equal(slots.Select(i => i % 256), _Pool.HisSOE.Select(s => s.Point));
+            Assert.Equal(slots.Select(i => i % 2), _Pool.HisSOE.Select(s => s.State));
         }
 
         [Fact]
         public void ReadCtrlRecHead_and_ReadHisCtrlRec_bring_the_device_records_across_its_wrap()
         {
-            for (int i = 0; i < 12; i++)
-                _DevPool.HisCtrlRec.Add(new TCtrlRec { CtrlPoint = i, CtrlValue = 1, CtrlData = 2 * i, CtrlType = 3, Src = 4, Time = T0.AddSeconds(i) });
-            _DevPool.HisCtrlRecHead.First = 11; _DevPool.HisCtrlRecHead.Count = 3; _DevPool.HisCtrlRecHead.MaxBufCount = 12;
+            for (int i = 0; i < 260; i++)
+                _DevPool.HisCtrlRec.Add(new TCtrlRec { CtrlPoint = i % 250, CtrlValue = 1, CtrlData = i % 7, CtrlType = 3, Src = 4, Time = T0.AddSeconds(i) });
+            _DevPool.HisCtrlRecHead.First = 250; _DevPool.HisCtrlRecHead.Count = 40; _DevPool.HisCtrlRecHead.MaxBufCount = 260;
 
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.ReadCtrlRecHead(false, cb)).ReqProg);
-            Assert.Equal(11, _Pool.HisCtrlRecHead.First);
+            Assert.Equal(250, _Pool.HisCtrlRecHead.First);
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.ReadHisCtrlRec(false, _Pool.HisCtrlRecHead, cb)).ReqProg);
-            Assert.Equal(new[] { 11, 0, 1 }, _Pool.HisCtrlRec.Select(r => r.CtrlPoint));
-            Assert.Equal(new[] { 22, 0, 2 }, _Pool.HisCtrlRec.Select(r => r.CtrlData));
-            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 20), _Pool.HisCtrlRec[0].Time);
+            var slots = Enumerable.Range(250, 40).Select(i => i % 260).ToList();
+            Assert.Equal(slots.Select(i => new DateTime(2024, 5, 6, 7, 8, 9).AddSeconds(i)), _Pool.HisCtrlRec.Select(r => r.Time));
+            Assert.Equal(slots.Select(i => i % 250), _Pool.HisCtrlRec.Select(r => r.CtrlPoint));
+            Assert.Equal(slots.Select(i => i % 7), _Pool.HisCtrlRec.Select(r => r.CtrlData));
         }
 
         [Fact]
@@ -205,6 +238,20 @@ namespace DeviceMan.Tests
             };
             Assert.Equal(TaskItem.Progress.TIMEOUT, Job(cb => _Master.SyncTime(false, cb)).ReqProg);
             Assert.True(SpinWait.SpinUntil(() => statusQueries == 1, 5000));
+            Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.SyncTime(false, cb)).ReqProg);
+        }
+
+        [Theory]
+        [InlineData(0x10, 4)]   // a short frame without its end byte
+        [InlineData(0x68, 2)]   // a long frame whose two length bytes differ
+        public void After_a_corrupted_reply_the_next_job_ends_DONE(int start, int index)
+        {
+            Assert.True(Polled());
+            _Line.FlipIndex = index; _Line.FlipStart = start;
+            // an idle poll's short reply, or else the long reply to the clock sync, is corrupted
+            SpinWait.SpinUntil(() => _Line.FlipStart == -1, 500);
+            Job(cb => _Master.SyncTime(false, cb));
+            Assert.Equal(-1, _Line.FlipStart);
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.SyncTime(false, cb)).ReqProg);
         }
 
