@@ -3299,6 +3299,10 @@ namespace DeviceMan.Management
                 if (rows1 > 1)
                 {
                     dataGridView2.CurrentCell = null;
+                    // As in export, a green row becomes the current row (the binding position,
+                    // which cannot be hidden) before the others are hidden.
+                    foreach (DataGridViewRow row in dataGridView2.Rows)
+                        if (row.DefaultCellStyle.BackColor == Color.LightGreen) dataGridView2.CurrentCell = row.Cells[1];
                     for (int i = 0; i < rows1; i++)
                     {
                         if (dataGridView2.Rows[i].DefaultCellStyle.BackColor != Color.LightGreen)

@@ -74,6 +74,7 @@ namespace DeviceMan.Management
         private void GetBindTreeView()
         {
             this.treeView1.Nodes.Clear();
+            this.treeView1.SelectedNode = null;
             TreeNode treeNode = new TreeNode();
             treeNode.Text = "Devices";
             // The root text "Devices" matches the folder name, which keeps FullPath of every node
@@ -220,11 +221,12 @@ namespace DeviceMan.Management
                         }
                         // The file system is changed first and the tree node is removed only
                         // afterwards. If the delete throws, the tree is left as it was.
+                        TreeNode parent = treeView1.SelectedNode.Parent;
                         DeleteFolder(treeView1.SelectedNode.FullPath);
                         treeView1.SelectedNode.Remove();
                         // Remembers the parent device so that a later refresh expands it again.
-                        this.isSelectNodes = treeView1.SelectedNode.Parent.Text;
-                        this.treeView1.SelectedNode = treeView1.SelectedNode.Parent;
+                        this.isSelectNodes = parent.Text;
+                        this.treeView1.SelectedNode = parent;
                     }
                     else
                     {
@@ -387,7 +389,7 @@ namespace DeviceMan.Management
             string dirPath = dirInfo.Parent.FullName;
             string dirName = Path.GetFileName(dirPath);
             // dirName is empty only when the file sits in a drive root. For example, the parent of
-            // "C:\x.db3" is "C:\", and the text after its last backslash is "".
+            // "C:\x.db3" is "C:\".
             if (dirName != "")
             {
                 TreeNode treeNode = new TreeNode();
@@ -700,7 +702,7 @@ namespace DeviceMan.Management
             DirectoryInfo info = new DirectoryInfo(sourcePath);
             string copyStr = new SelectLanguage11().getMsg_MessageBox("MgbxCopyMg", "DeviceLibraryManager");
             string str = new SelectLanguage11().getMsg_MessageBox("MgbxDelTitle_Info", "DeviceLibraryManager");
-            string Mgbxstr = new SelectLanguage11().getMsg_MessageBox("MgbxCutDoneMg", "DeviceLibraryManager");
+            string Mgbxstr = new SelectLanguage11().getMsg_MessageBox("MgbxCopyDoneMg", "DeviceLibraryManager");
             if (Directory.Exists(destinationPath))
             {
                 if (MessageBoxEx.Show(this, "[" + info.Name + "]" + copyStr,
@@ -724,7 +726,6 @@ namespace DeviceMan.Management
                     }
                     else
                     {
-                        Directory.CreateDirectory(destinationFileName);
                         // Recursion goes one level deeper for each subfolder. A completion message
                         // is shown after each subfolder is copied.
                         CopyDirectory(fileSystemInfo.FullName, destinationFileName);
@@ -747,7 +748,6 @@ namespace DeviceMan.Management
                     }
                     else
                     {
-                        Directory.CreateDirectory(destinationFileName);
                         CopyDirectory(fileSystemInfo.FullName, destinationFileName);
                         MessageBoxEx.Show(this, Mgbxstr,
                                  str, MessageBoxButtons.OK,
@@ -787,7 +787,7 @@ namespace DeviceMan.Management
                         FileInfo fInfo = new FileInfo(aimPath + Path.GetFileName(file));
                         string str = new SelectLanguage11().getMsg_MessageBox("MgbxCopyMg", "DeviceLibraryManager");
                         string str1 = new SelectLanguage11().getMsg_MessageBox("MgbxDelTitle_Info", "DeviceLibraryManager");
-                        string Mgbxstr = new SelectLanguage11().getMsg_MessageBox("MgbxCopyDoneMg", "DeviceLibraryManager");
+                        string Mgbxstr = new SelectLanguage11().getMsg_MessageBox("MgbxCutDoneMg", "DeviceLibraryManager");
                         if (fInfo.Exists)
                         {
                             if (MessageBoxEx.Show(this, "[" + fInfo.Name + "]" + str,
@@ -860,8 +860,8 @@ namespace DeviceMan.Management
                     }
                     else
                     {
-                        Directory.CreateDirectory(destinationFileName);
                         CopyDirectory_Del(fileSystemInfo.FullName, destinationFileName);
+                        DeletTreeViewNode(treeView2, fileSystemInfo.Name, sourcePath);
                         MessageBoxEx.Show(this,Mgbxstr,
                              str, MessageBoxButtons.OK,
                             MessageBoxIcon.Asterisk);
@@ -883,8 +883,8 @@ namespace DeviceMan.Management
                     }
                     else
                     {
-                        Directory.CreateDirectory(destinationFileName);
                         CopyDirectory_Del(fileSystemInfo.FullName, destinationFileName);
+                        DeletTreeViewNode(treeView2, fileSystemInfo.Name, sourcePath);
                         MessageBoxEx.Show(this,
                             Mgbxstr,
                                str, MessageBoxButtons.OK,

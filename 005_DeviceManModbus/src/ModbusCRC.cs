@@ -1,7 +1,7 @@
 namespace DeviceMan.Modbus
 {
     /// <summary>
-    /// Modbus RTU CRC-16（初值0xFFFF，多项式0xA001，低字节在前）
+    /// Modbus RTU CRC-16 (initial value 0xFFFF, polynomial 0xA001, low byte first).
     /// </summary>
     public static class ModbusCRC
     {
@@ -18,7 +18,7 @@ namespace DeviceMan.Modbus
         }
 
         /// <summary>
-        /// count 为整帧长度，含末尾两个CRC字节。
+        /// count is the whole frame's length, the two CRC bytes at its end included.
         /// </summary>
         public static bool isCRCOK(ref byte[] buf, int offset, int count)
         {
@@ -28,7 +28,7 @@ namespace DeviceMan.Modbus
         }
 
         /// <summary>
-        /// 在 count 个字节之后写入CRC。
+        /// Writes the CRC after the first count bytes.
         /// </summary>
         public static void addCRC(ref byte[] buf, int offset, int count)
         {

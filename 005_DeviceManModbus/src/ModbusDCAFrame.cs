@@ -3,7 +3,7 @@ using DeviceMan.Common.Protocol;
 namespace DeviceMan.Modbus
 {
     /// <summary>
-    /// Modbus RTU 帧。Data 为功能码之后的全部字节（不含CRC）。
+    /// A Modbus RTU frame. Data holds every byte after the function code, without the CRC.
     /// </summary>
     public class ModbusDCAFrame : Frame
     {

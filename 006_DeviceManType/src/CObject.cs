@@ -14,8 +14,8 @@ namespace DeviceMan.Type
         {
             Offline = 0,
             Online = 1,
-            SV_VALUE = Offline,     // 下发到设备的值
-            DEV_VALUE = Online      // 从设备读回的值
+            SV_VALUE = Offline,     // the value sent to the device
+            DEV_VALUE = Online      // the value read back from the device
         }
         
         private System.Guid _Id = System.Guid.Empty;

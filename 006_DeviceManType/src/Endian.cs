@@ -8,6 +8,6 @@ namespace DeviceMan.Type
     public enum Endian
     {
         LittleEndian, BigEndian,
-        AA_BB = BigEndian   // 高字节在前（IEC101寄存器数据）
+        AA_BB = BigEndian   // high byte first (IEC101 register data)
     };
 }

@@ -55,7 +55,7 @@ namespace NetFwTypeLib
         bool Enabled { get; set; }
     }
 
-    public interface INetFwAuthorizedApplications : IEnumerable
+    public interface INetFwAuthorizedApplications
     {
         void Add(INetFwAuthorizedApplication app);
         void Remove(string imageFileName);

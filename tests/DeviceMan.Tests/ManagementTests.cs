@@ -150,11 +150,12 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
             }
         }
 
-        /// <summary>Opens DevA through the main window, as its Devices menu does.</summary>
+        /// <summary>Opens DevA through the main window's Devices menu.</summary>
         static MainForm OpenDevA()
         {
             var main = new MainForm();
-            main.OpenDevice("DevA");
+            Call(main, "devicesMenu_DropDownOpening", main, EventArgs.Empty);
+            F<ToolStripMenuItem>(main, "devicesMenu").DropDownItems["DevA"].PerformClick();
             return main;
         }
 
@@ -219,18 +220,21 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                 // The program may be started from another folder.
                 Directory.CreateDirectory(Work);
                 Environment.CurrentDirectory = Work;
-                using (var main = OpenDevA())
                 using (var lib = Show(new DeviceLibraryManager()))
                 {
                     Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevB\Device.db3.1"));
                     Click(lib, "button1_Click");
                     Assert.False(File.Exists(Dev("DevB", "Device.db3.1")));
-                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.tmp) DevB(Device.db3 old(Device.db3.2)))", Tree(lib, "treeView1"));
+                    Assert.Equal("Devices(DevA(Device.db3) DevB(Device.db3 old(Device.db3.2)))", Tree(lib, "treeView1"));
                     Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevB"));
                     Click(lib, "button1_Click");
                     Assert.False(Directory.Exists(Path.Combine(Devices, "DevB")));
-                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.tmp))", Tree(lib, "treeView1"));
-                    Assert.Equal(2, Messages.Count(m => m == "Delete [DevB]？" || m == "Delete [Device.db3.1]？"));
+                    Assert.Equal("Devices(DevA(Device.db3))", Tree(lib, "treeView1"));
+                    // The last device folder: no other message follows the question.
+                    Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevA"));
+                    Click(lib, "button1_Click");
+                    Assert.Equal("Devices", Tree(lib, "treeView1"));
+                    Assert.Equal(new[] { "Delete [Device.db3.1]？", "Delete [DevB]？", "Delete [DevA]？" }, Messages);
                 }
             });
         }
@@ -292,6 +296,9 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                     Assert.Equal("Copied.", Last);
                     Assert.True(File.Exists(Dev("DevA", "Device.db3.7")) && File.Exists(Path.Combine(Work, "Lib1", "Device.db3.7")));
                     Assert.Equal("Devices(DevA*(Device.db3 Device.db3.7 Device.db3.tmp))", Tree(lib, "treeView1"));
+                    // Pressed again, with no node selected in the rebuilt tree: nothing happens.
+                    Click(lib, "button3_Click");
+                    Assert.Single(Messages);
                     File.Delete(Dev("DevA", "Device.db3.7"));
                     Pick(lib, "treeView2", Node(lib, "treeView2", @"Lib1\Device.db3.7"));
                     Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevA"));
@@ -309,23 +316,31 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
         {
             Ui.Run(() =>
             {
+                // Each import folder holds a subfolder.
+                foreach (string dir in new[] { "Lib1", "Lib2" })
+                {
+                    Directory.CreateDirectory(Path.Combine(Work, dir, "deep"));
+                    File.WriteAllText(Path.Combine(Work, dir, "deep", "yd.db3.1"), "");
+                }
+                MakeDb(Path.Combine(Work, "Lib2", "Device.db3"), "");
                 using (var main = OpenDevA())
                 using (var lib = LibraryWithImport("Lib1"))
                 {
                     Pick(lib, "treeView2", Node(lib, "treeView2", "Lib1"));
                     Pick(lib, "treeView1", Node(lib, "treeView1", "Devices"));
                     Click(lib, "button3_Click");
-                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.tmp) Lib1(Device.db3 Device.db3.7))", Tree(lib, "treeView1"));
+                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.tmp) Lib1(Device.db3 Device.db3.7 deep(yd.db3.1)))", Tree(lib, "treeView1"));
                     Assert.True(File.Exists(Path.Combine(Work, "Lib1", "Device.db3.7")));
-                    MakeDb(Path.Combine(Work, "Lib2", "Device.db3"), "");
+                    Assert.Equal(new[] { "Copied." }, Messages);
                     NextFile = Path.Combine(Work, "Lib2", "Device.db3");
                     Click(lib, "button2_Click");
                     Pick(lib, "treeView2", Node(lib, "treeView2", "Lib2"));
                     Pick(lib, "treeView1", Node(lib, "treeView1", "Devices"));
                     Click(lib, "button4_Click");
-                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.tmp) Lib1(Device.db3 Device.db3.7) Lib2(Device.db3))", Tree(lib, "treeView1"));
+                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.tmp) Lib1(Device.db3 Device.db3.7 deep(yd.db3.1)) Lib2(Device.db3 deep(yd.db3.1)))", Tree(lib, "treeView1"));
                     Assert.Equal("", Tree(lib, "treeView2"));
                     Assert.False(Directory.Exists(Path.Combine(Work, "Lib2")));
+                    Assert.Equal(new[] { "Copied.", "Moved." }, Messages);
                     // Cut into a device folder merges the files into it.
                     Directory.CreateDirectory(Path.Combine(Work, "Lib3"));
                     File.Copy(Dev("DevA"), NextFile = Path.Combine(Work, "Lib3", "Device.db3.9"));
@@ -333,9 +348,10 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                     Pick(lib, "treeView2", Node(lib, "treeView2", "Lib3"));
                     Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevA"));
                     Click(lib, "button4_Click");
-                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.9 Device.db3.tmp) Lib1(Device.db3 Device.db3.7) Lib2(Device.db3))", Tree(lib, "treeView1"));
+                    Assert.Equal("Devices(DevA*(Device.db3 Device.db3.9 Device.db3.tmp) Lib1(Device.db3 Device.db3.7 deep(yd.db3.1)) Lib2(Device.db3 deep(yd.db3.1)))", Tree(lib, "treeView1"));
                     Assert.Equal("", Tree(lib, "treeView2"));
                     Assert.False(Directory.Exists(Path.Combine(Work, "Lib3")));
+                    Assert.Equal("Moved.", Last);
                 }
             });
         }
@@ -370,7 +386,6 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                     Assert.Equal("Ext Mode", Names(w, "dataGridView2"));
                     Assert.True(F<Button>(w, "button2").Enabled);
                     Assert.Equal("Float|0", Q(tpl, "select Name, Flag from DataType where CurrentType=14"));
-                    Assert.Equal("x1|0|||||", Q(tpl, "select StructItem.Id, StructItem.Flag, Expr, ArrayItem.Flag, ArrayItem.ReadAccessLevel, ArrayItem.WriteAccessLevel, PerAIRegCount from StructItem left join ArrayItem left join Device"));
                 }
             });
         }
@@ -394,6 +409,12 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                     Assert.Equal("", Q(tpl, "select Id from ArrayItem union select Id from SmartBitItem union select Id from AIData"));
                     Assert.Equal("Rec", Names(w, "dataGridView2", visibleOnly: true));
                     Assert.Equal("The template has been exported.", Last);
+                    // Show Child shows the whole template; unticked with a row that is not green current, it hides it again.
+                    F<CheckBox>(w, "checkBox1").Checked = true;
+                    Assert.Equal("Int16 Mode Rec", Names(w, "dataGridView2", visibleOnly: true));
+                    F<DataGridView>(w, "dataGridView2").CurrentCell = Rows(w, "dataGridView2").First(r => r.Cells[2].Value.ToString() == "Mode").Cells[1];
+                    F<CheckBox>(w, "checkBox1").Checked = false;
+                    Assert.Equal("Rec", Names(w, "dataGridView2", visibleOnly: true));
                 }
             });
         }

@@ -28,10 +28,6 @@ namespace DeviceMan.ORM.Device
             CFloat = 14,
         }
 
-        public DataType()
-        {
-        }
-
         /// <summary>Stored as text, in Guid.ToString() form.</summary>
         public virtual Guid Id { get; set; }
         public virtual string Name { get; set; }

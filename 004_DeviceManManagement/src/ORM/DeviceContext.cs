@@ -10,10 +10,6 @@ namespace DeviceMan.ORM.Device
     /// </summary>
     public class DeviceContext
     {
-        public DeviceContext()
-        {
-        }
-
         /// <param name="name">The device folder's name under Devices/.</param>
         /// <param name="dbFile">The database file that Factory maps (the working copy).</param>
         public DeviceContext(string name, string dbFile)
