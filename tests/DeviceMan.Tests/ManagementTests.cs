@@ -55,6 +55,9 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
         public ManagementTests()
         {
             Ui.Start();
+            // The program opens its databases with Pooling=true: the pooled handles go before the files
+            // are made again, or a later open can get a handle on the old, deleted file.
+            SQLiteConnection.ClearAllPools();
             foreach (string d in new[] { Devices, Path.Combine(Bin, "DBManagement"), Work })
                 if (Directory.Exists(d)) Directory.Delete(d, true);
             MakeDb(Path.Combine(Devices, "DevA", "Device.db3"), DeviceRows);
