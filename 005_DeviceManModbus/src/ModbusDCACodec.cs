@@ -57,7 +57,8 @@ namespace DeviceMan.Modbus
                     System.Diagnostics.Trace.Assert(false);
                     break;
             }
-            return i;
+            // Counts the two CRC bytes as consumed, as the exception path does.
+            return i + 2;
         }
 
         public int Encode(Frame fr, byte[] buf, int cbBuf)

@@ -73,6 +73,19 @@ namespace DeviceMan.Tests
             Assert.False(tm.Recv(out fr));
             tm.EndLoop();
             Assert.Equal(0, tm.State);
+
+            // Two exchanges back to back: the first reply's CRC (F8 01) ends in the address byte,
+            // so CRC bytes left in the buffer would hide the second reply.
+            tm.Send(ReadRequest(), true);
+            ch.Replies.Enqueue(WithCrc(1, 3, 2, 0, 243));
+            tm.BeginLoop();
+            Assert.True(tm.Recv(out fr));
+            tm.EndLoop();
+            tm.Send(ReadRequest(), true);
+            ch.Replies.Enqueue(WithCrc(1, 3, 2, 0, 9));
+            tm.BeginLoop();
+            Assert.True(tm.Recv(out fr));
+            Assert.Equal(9, ((ModbusDCAFrame)fr).Data[1]);
         }
 
         [Fact]
