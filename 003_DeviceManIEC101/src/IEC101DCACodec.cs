@@ -103,9 +103,11 @@ namespace DeviceMan.IEC101
                 return 0;
             IEC101DPAFrame gdFraDecode = fr as IEC101DPAFrame;
             // Short frame layout: control byte at 1, link address at 2. The return value is the
-            // fixed short-frame length.
+            // fixed short-frame length, and 0 while the frame is not all in the buffer yet.
             if (buf[0] == 0x10) //短帧
             {
+                if (cbBuf < 4 + asduAddrLen)
+                    return 0;
                 gdFraDecode.isShortMsg = true;
                 gdFraDecode.linkAddr = buf[2];
                 gdFraDecode.fDFC = (buf[1] & 0x10) == 0 ? false : true;
@@ -171,10 +173,9 @@ namespace DeviceMan.IEC101
                 if (iecFra.fFCB) { buf[nRet] |= 0x20; }
                 if (iecFra.fFCV) { buf[nRet] |= 0x10; }
                 nRet++;
-                buf[nRet] = (byte)(iecFra.linkAddr);
-                // Only the low byte of the link address is written. Any further address bytes keep
-                // the content already in buf.
-                nRet += asduAddrLen;
+                // The link address takes asduAddrLen bytes, low byte first.
+                for (int k = 0; k < asduAddrLen; k++)
+                    buf[nRet++] = (byte)(iecFra.linkAddr >> (8 * k));
                 buf[nRet++] = 0x00;
                 buf[nRet++] = 0x16;
             }
@@ -193,13 +194,16 @@ namespace DeviceMan.IEC101
                 if (iecFra.fFCB) { buf[nRet] |= 0x20; }
                 if (iecFra.fFCV) { buf[nRet] |= 0x10; }
                 nRet++;
-                buf[nRet] = (byte)(iecFra.linkAddr);
-                nRet += asduAddrLen;
+                for (int k = 0; k < asduAddrLen; k++)
+                    buf[nRet++] = (byte)(iecFra.linkAddr >> (8 * k));
                 buf[nRet++] = (byte)(iecFra.asduType);
                 buf[nRet++] = (byte)(iecFra.infoCount | (iecFra.sq ? 0x80 : 0));
-                buf[nRet] = (byte)(iecFra.cot | (iecFra.pn ? 0x40 : 0));
-                nRet += cotLen;
-                buf[nRet] = (byte)iecFra.asduAddr; nRet += asduAddrLen;
+                buf[nRet++] = (byte)(iecFra.cot | (iecFra.pn ? 0x40 : 0));
+                // A second cause byte is the originator address, 0 here.
+                for (int k = 1; k < cotLen; k++)
+                    buf[nRet++] = 0;
+                for (int k = 0; k < asduAddrLen; k++)
+                    buf[nRet++] = (byte)(iecFra.asduAddr >> (8 * k));
                 Buffer.BlockCopy(iecFra.infoData, 0, buf, nRet, iecFra.infoLength);
                 nRet += iecFra.infoLength;
                 // Leaves the checksum slot empty. addCRC fills it once the frame is complete.

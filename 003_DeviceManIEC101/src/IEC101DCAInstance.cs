@@ -779,9 +779,10 @@ namespace DeviceMan.IEC101
                         return;
                     }
 
-                    // The select frame does not toggle the FCB, unlike every other branch with FCV
-                    // set.
                     f.infoLength = len;
+
+                    // 换状态
+                    _FCB = !_FCB;
                 }
                 else if ((param.Step & (uint)ScanStep.PollDOExe) != 0)
                 {
@@ -1641,6 +1642,9 @@ namespace DeviceMan.IEC101
                 {
                     // 获取到末尾索引值等于 DCAAccessParams.Count - 1 
                     lastIndex = DCAAccessParams.Count - 1;
+                    // An even run that takes every entry left ends the outer loop.
+                    if (apByteCount % 2 == 0)
+                        i = lastIndex;
                 }
                 else
                 {
@@ -1951,6 +1955,8 @@ namespace DeviceMan.IEC101
                     {
                         // 获取到末尾索引值等于 DCAAccessParams.Count - 1 
                         lastIndex = DCAAccessParams.Count - 1;
+                        if (apByteCount % 2 == 0)
+                            i = lastIndex;
                     }
                     else
                     {

@@ -128,6 +128,27 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
+        public void Two_byte_addresses_go_out_whole()
+        {
+            CObjectPool pool = NewPool(), devPool = NewPool();
+            pool.DeviceAddress = devPool.DeviceAddress = 0x0102;
+            var dev = new IEC101Device(devPool, 2, 2, 2);
+            var frames = new List<byte[]>();
+            dev.FrameReceived += f => { lock (frames) frames.Add(f); };
+            using (var master = new IEC101DCAInstance(dev, pool, 2, 2, 2))
+            {
+                master.Run();
+                Assert.True(SpinWait.SpinUntil(() => { lock (frames) return frames.Any(f => f[0] == 0x68); }, 3000));
+            }
+            lock (frames)
+            {
+                // link address low byte first; a long frame also carries the originator (0) and the ASDU address
+                Assert.Equal(new byte[] { 0x02, 0x01 }, frames.First(f => f[0] == 0x10).Skip(2).Take(2));
+                Assert.Equal(new byte[] { 0x02, 0x01, 100, 1, 6, 0, 0x02, 0x01 }, frames.First(f => f[0] == 0x68).Skip(5).Take(8));
+            }
+        }
+
+        [Fact]
         public void SyncTime_sets_the_device_clock()
         {
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.SyncTime(false, cb)).ReqProg);
@@ -147,6 +168,17 @@ namespace DeviceMan.Tests
             // IOA 0x6002, SCO: select close (0x81) then execute close (0x01)
             var sco = Sent(IEC101Frame.C_SC_NA_1).Select(f => f[12]).ToArray();
             Assert.Equal(withoutSelect ? new byte[] { 0x01 } : new byte[] { 0x81, 0x01 }, sco);
+            // every frame with FCV set flips FCB; a link reset (function 0) clears it
+            bool fcb = false;
+            lock (_Frames)
+                foreach (byte[] f in _Frames)
+                {
+                    int c = f[f[0] == 0x10 ? 1 : 4];
+                    if ((c & 0x0F) == 0) fcb = false;
+                    if ((c & 0x10) == 0) continue;
+                    Assert.Equal(fcb, (c & 0x20) != 0);
+                    fcb = !fcb;
+                }
         }
 
         [Fact]
@@ -161,20 +193,27 @@ namespace DeviceMan.Tests
         [Fact]
         public void WriteUserData_then_ReadUserData_carry_a_value_to_the_device_and_back()
         {
-            var ap = new List<BaseDCAInstance.AccessParam> { new BaseDCAInstance.AccessParam { ObjCatalog = BaseDCAInstance.Catalog.PUB_PARA, ObjIndex = 1 } };
+            // two contiguous entries, merged into one run of three registers
+            var ap = new List<BaseDCAInstance.AccessParam>
+            {
+                new BaseDCAInstance.AccessParam { ObjCatalog = BaseDCAInstance.Catalog.PUB_PARA, ObjIndex = 0 },
+                new BaseDCAInstance.AccessParam { ObjCatalog = BaseDCAInstance.Catalog.PUB_PARA, ObjIndex = 1 },
+            };
+            Set(_Pool.PubPara[0], 0x0102, CObject.ValueState.Offline);
             Set(_Pool.PubPara[1], 0x12345678, CObject.ValueState.Offline);
             Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.WriteUserData(ap, false, cb)).ReqProg);
             // the register data goes out high byte first
             byte[] w = Sent(IEC101Frame.ASDU_WriteSetting).Single();
-            Assert.Equal(new byte[] { 0x12, 0x34, 0x56, 0x78 }, w.Skip(12).Take(w.Length - 14));
+            Assert.Equal(new byte[] { 0x01, 0x02, 0x12, 0x34, 0x56, 0x78 }, w.Skip(12).Take(w.Length - 14));
             Assert.Equal(0x12345678, Get(_DevPool.PubPara[1], CObject.ValueState.Online));
-            Assert.Equal(0, Get(_DevPool.PubPara[0], CObject.ValueState.Online));
+            Assert.Equal(0x0102, Get(_DevPool.PubPara[0], CObject.ValueState.Online));
 
             Set(_DevPool.PubPara[1], -5, CObject.ValueState.Online);
             int calls = 0;
             var t = Job(cb => _Master.ReadUserData(ap, false, false, r => { calls++; cb(r); }));
             Assert.Equal(TaskItem.Progress.DONE, t.ReqProg);
             Assert.Equal(-5, Get(_Pool.PubPara[1], CObject.ValueState.Online));
+            Assert.Single(Sent(IEC101Frame.ASDU_ReadSetting));
             Thread.Sleep(50);
             Assert.Equal(1, calls);
         }
