@@ -1450,7 +1450,10 @@ namespace DeviceMan.IEC101
                         case 103:   // 对时
                             if (res.cot == 7)
                             {
-                                _TaskStates[TIME_SNC].SubState = SUB_TS_DONE;
+                                // A confirmation that comes after its task has timed out is
+                                // dropped, as no user task waits for it.
+                                if (_TaskStates[TIME_SNC].SubState == SUB_TS_WAIT_RES)
+                                    _TaskStates[TIME_SNC].SubState = SUB_TS_DONE;
                             }
                             else
                             {

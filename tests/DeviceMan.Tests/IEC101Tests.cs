@@ -295,6 +295,18 @@ namespace DeviceMan.Tests
         }
 
         [Fact]
+        public void A_clock_sync_confirmation_after_its_timeout_leaves_the_master_running()
+        {
+            Assert.True(Polled());
+            int syncs = 0;
+            // the link ack of the first clock sync is corrupted, so its confirmation comes after the timeout
+            _Dev.FrameReceived += f => { if (f[0] == 0x68 && f[6] == IEC101Frame.C_CS_NA_1 && syncs++ == 0) { _Line.FlipIndex = 4; _Line.FlipStart = 0x10; } };
+            Assert.Equal(TaskItem.Progress.TIMEOUT, Job(cb => _Master.SyncTime(false, cb)).ReqProg);
+            Thread.Sleep(1000);
+            Assert.Equal(TaskItem.Progress.DONE, Job(cb => _Master.SyncTime(false, cb)).ReqProg);
+        }
+
+        [Fact]
         public void DOCtrl_with_two_points_ends_in_ERROR_at_once()
         {
             TaskItem task = null;
