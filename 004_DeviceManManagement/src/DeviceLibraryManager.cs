@@ -317,6 +317,11 @@ namespace DeviceMan.Management
                 {
                     fileInfo.Delete();
                 }
+                else
+                {
+                    // The folder could not be deleted: the caller keeps its node.
+                    throw;
+                }
             }
         }
         /// <summary>
@@ -444,8 +449,8 @@ namespace DeviceMan.Management
             if (treeView1.Nodes.Count == 0 || treeView1.SelectedNode == null) return;
             string iPath = treeView2.SelectedNode.FullPath;
             // A backslash in FullPath means a child of the import root is selected, usually a db3
-            // file. Without one, the whole import root folder is copied.
-            if (iPath.IndexOf("\\") >= 0)
+            // file. Without one, or for a subfolder, the whole folder is copied.
+            if (iPath.IndexOf("\\") >= 0 && !Directory.Exists(openPath + iPath))
             {
                 string source = openPath + treeView2.SelectedNode.FullPath;
                 string destination = locatPath + treeView1.SelectedNode.FullPath;
@@ -513,15 +518,16 @@ namespace DeviceMan.Management
                     destination = destination.Substring(0, destination.LastIndexOf("\\") + 1);
                     CopyDir(source, destination);
                 }
-                // A device folder is selected, so the files are copied straight into it.
+                // A device folder is selected, so the files and subfolders are copied straight
+                // into it.
                 if (len == 2 && n < 0)//本地选择的是设备名,拷到文件夹下
                 {
                     CopyDir(source, destination);
                 }
                 if (len == 1)//本地选择的是Devices
                 {
-                    // With the root selected, a new subfolder named after the import root is
-                    // created under Devices.
+                    // With the root selected, a new subfolder named after the selected import
+                    // folder is created under Devices.
                     CopyDirectory(source, destination + "\\" + treeView2.SelectedNode.Text);
                 }
                 if (len == 2 && n >= 0)//本地选择的是数据库文件,拷到数据库文件的设备下
@@ -546,7 +552,7 @@ namespace DeviceMan.Management
             if (treeView2.Nodes.Count == 0 || treeView2.SelectedNode == null) return;
             if (treeView1.Nodes.Count == 0 || treeView1.SelectedNode == null) return;
             string iPath = treeView2.SelectedNode.FullPath;
-            if (iPath.IndexOf("\\") >= 0)
+            if (iPath.IndexOf("\\") >= 0 && !Directory.Exists(openPath + iPath))
             {
 
                 string source = openPath + treeView2.SelectedNode.FullPath;
@@ -644,7 +650,7 @@ namespace DeviceMan.Management
                 if (!Directory.Exists(aimPath))
                     Directory.CreateDirectory(aimPath);
                 // 得到源目录的文件列表，该里面是包含文件以及目录路径的一个数组
-                string[] fileList = Directory.GetFiles(srcPath);
+                string[] fileList = Directory.GetFileSystemEntries(srcPath);
                 //遍历文件列表
                 foreach (string file in fileList)
                 {
@@ -772,7 +778,7 @@ namespace DeviceMan.Management
                 if (!Directory.Exists(aimPath))
                     Directory.CreateDirectory(aimPath);
                 // 得到源目录的文件列表，该里面是包含文件以及目录路径的一个数组
-                string[] fileList = Directory.GetFiles(srcPath);
+                string[] fileList = Directory.GetFileSystemEntries(srcPath);
                 //遍历文件列表
                 foreach (string file in fileList)
                 {
@@ -780,6 +786,8 @@ namespace DeviceMan.Management
                     if (Directory.Exists(file))
                     {
                         CopyDir_Del(file, aimPath + Path.GetFileName(file));
+                        // The moved subfolder's node goes too, as a moved file's does.
+                        DeletTreeViewNode(treeView2, Path.GetFileName(file), srcPath);
                     }
                     //否则直接Copy文件
                     else
@@ -985,7 +993,9 @@ namespace DeviceMan.Management
         }
         /// <summary>
         /// Removes the first child of each root whose text equals node. A root left with no
-        /// children is then removed, and its folder dirPath is deleted from disk.
+        /// children is then removed, and its folder dirPath is deleted from disk, once no file is
+        /// left under it (the tree lists only *.db3.* files, and a file not yet moved or one the
+        /// user kept stays there).
         /// </summary>
         private void DeletTreeViewNode(TreeView tv, string node, string dirPath)
         {
@@ -999,7 +1009,7 @@ namespace DeviceMan.Management
                         break;
                     }
                 }
-                if (tn.Nodes.Count == 0)
+                if (tn.Nodes.Count == 0 && Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories).Length == 0)
                 {
                     tn.Remove();
                     DeleteFolders(dirPath);

@@ -359,6 +359,34 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
             });
         }
 
+        [Fact]
+        public void LibraryCopiesASubfolderAndAFolderWithSubfoldersIntoADevice()
+        {
+            Ui.Run(() =>
+            {
+                Directory.CreateDirectory(Path.Combine(Work, "Lib1", "deep"));
+                File.WriteAllText(Path.Combine(Work, "Lib1", "deep", "yd.db3.1"), "");
+                using (var lib = LibraryWithImport("Lib1"))
+                {
+                    // A subfolder of the import folder is copied as a folder.
+                    Pick(lib, "treeView2", Node(lib, "treeView2", @"Lib1\deep"));
+                    Pick(lib, "treeView1", Node(lib, "treeView1", "Devices"));
+                    Click(lib, "button3_Click");
+                    Answer = DialogResult.No;
+                    Pick(lib, "treeView2", Node(lib, "treeView2", "Lib1"));
+                    Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevA"));
+                    Click(lib, "button3_Click");
+                    Assert.Equal("Devices(DevA(Device.db3 Device.db3.7 deep(yd.db3.1)) deep(yd.db3.1))", Tree(lib, "treeView1"));
+                    Pick(lib, "treeView2", Node(lib, "treeView2", "Lib1"));
+                    Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\deep"));
+                    Click(lib, "button4_Click");
+                    Assert.Equal("Devices(DevA(Device.db3 Device.db3.7 deep(yd.db3.1)) deep(Device.db3 Device.db3.7 deep(yd.db3.1) yd.db3.1))", Tree(lib, "treeView1"));
+                    Assert.Equal("", Tree(lib, "treeView2"));
+                    Assert.False(Directory.Exists(Path.Combine(Work, "Lib1")));
+                }
+            });
+        }
+
 
         // CreateNewUserDataWindow
 
