@@ -1478,8 +1478,8 @@ namespace DeviceMan.Management
 
         /// <summary>
         /// Copies the DataType row with this id from the template in textBox1 into the target
-        /// chosen by ty. It writes the first eight columns positionally, so the target table layout
-        /// must match.
+        /// chosen by ty. It reads the template's first eight columns by position and names them in
+        /// the insert, so a target with the Flag column takes its default.
         /// </summary>
         public  void InsertDataType(string id, string name, string currentType,int ty,string dvName)
         {
@@ -1538,7 +1538,7 @@ namespace DeviceMan.Management
                         {
                             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                             {
-                                string instr = "INSERT INTO DataType VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7)";
+                                string instr = "INSERT INTO DataType(Id,Name,CurrentType,EnumIntegerWidth,HexSize,VStringSize,BitStringWidth,SmartBitWidth) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7)";
                                 SetParameters(command, new object[] {
                                     id, 
                                     ds.Tables[0].Rows[i][1].ToString(), 
@@ -1573,8 +1573,9 @@ namespace DeviceMan.Management
 
         /// <summary>
         /// Copies the member rows owned by owner from the template into the target, depending on
-        /// type (0 array, 3 enum, 9 smart bit, 10 structure). The INSERT statements are positional,
-        /// so column counts must match the target tables.
+        /// type (0 array, 3 enum, 9 smart bit, 10 structure). The template's columns are read by
+        /// position and named in each INSERT; the columns left out (Flag and the later ones) take
+        /// their defaults.
         /// </summary>
         public  void InsertDataTypesss(string owner, string type,int ty,string dvName)
         {
@@ -1635,7 +1636,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO ArrayItem VALUES (@p0,@p1,@p2,@p3)";
+                                    string instr = "INSERT INTO ArrayItem(Id,ItemType,DataOrder,Owner) VALUES (@p0,@p1,@p2,@p3)";
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), owner });
                                     command.CommandText = instr;
                                     command.ExecuteNonQuery();
@@ -1688,7 +1689,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO EnumItem VALUES (@p0,@p1,@p2,@p3,@p4)";
+                                    string instr = "INSERT INTO EnumItem(Id,Name,Value,DataOrder,Owner) VALUES (@p0,@p1,@p2,@p3,@p4)";
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), ds.Tables[0].Rows[i][3].ToString(), owner });
                                     command.CommandText = instr;
                                     command.ExecuteNonQuery();
@@ -1741,7 +1742,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO SmartBitItem VALUES (@p0,@p1,@p2,@p3,@p4,@p5)";
+                                    string instr = "INSERT INTO SmartBitItem(Id,Bit,FalseName,TrueName,DataOrder,Owner) VALUES (@p0,@p1,@p2,@p3,@p4,@p5)";
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), ds.Tables[0].Rows[i][3].ToString(), ds.Tables[0].Rows[i][4].ToString(), owner });
                                     command.CommandText = instr;
                                     command.ExecuteNonQuery();
@@ -1794,7 +1795,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO StructItem VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8)";
+                                    string instr = "INSERT INTO StructItem(MaxNum,MinNum,Id,Name,ItemType,DataOrder,Owner,ReadAccessLevel,WriteAccessLevel) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8)";
                                     // Column 6 is replaced by the owner argument; the other
                                     // columns are copied as read.
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), ds.Tables[0].Rows[i][3].ToString(), ds.Tables[0].Rows[i][4].ToString(), ds.Tables[0].Rows[i][5].ToString(), owner, ds.Tables[0].Rows[i][7].ToString(), ds.Tables[0].Rows[i][8].ToString() });
@@ -2875,7 +2876,7 @@ namespace DeviceMan.Management
                 if (dataGridView2.Rows[i].DefaultCellStyle.BackColor == Color.Blue || dataGridView2.Rows[i].DefaultCellStyle.BackColor == Color.White)
                 {
                     rows3++;
-                    InsertDataType(dataGridView2.Rows[i].Cells[0].Value.ToString(), dataGridView2.Rows[i].Cells[1].Value.ToString(), dataGridView2.Rows[i].Cells[2].Value.ToString(), 0, null);
+                    InsertDataType(dataGridView2.Rows[i].Cells[1].Value.ToString(), dataGridView2.Rows[i].Cells[2].Value.ToString(), dataGridView2.Rows[i].Cells[3].Value.ToString(), 0, null);
                     arryDgv2BlueRow.Add(i.ToString());
                 }
             }

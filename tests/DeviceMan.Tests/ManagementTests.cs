@@ -451,6 +451,32 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
         }
 
         [Fact]
+        public void UserDataRebuildCopiesTheTemplatesNewTypesWithTheirMembers()
+        {
+            Ui.Run(() =>
+            {
+                string tpl = Path.Combine(Work, "Tpl.db3"), arr2 = "c0000000-0000-0000-0000-000000000001";
+                MakeDb(tpl, TemplateRows + $@"
+INSERT INTO DataType (Id,Name,CurrentType) VALUES ('{arr2}','Arr2',0);
+INSERT INTO ArrayItem (Id,ItemType,DataOrder,Owner) VALUES ('y1','{Int16}',0,'{arr2}');");
+                using (var main = OpenDevA())
+                using (var w = UserData())
+                {
+                    ChooseTemplate(w, tpl);
+                    // The rows the device lacks, as the comparison marks them.
+                    foreach (DataGridViewRow r in Rows(w, "dataGridView2").Where(r => r.Cells[2].Value.ToString() != "Mode"))
+                        r.DefaultCellStyle.BackColor = System.Drawing.Color.Blue;
+                    w.BinddataGridView1AnddataGridView2(F<DataGridView>(w, "dataGridView2"));
+                    w.InsertDataTypesss(Ext, "10", 0, null);
+                    w.InsertDataTypesss(arr2, "0", 0, null);
+                    string db = Dev("NewGD6XDataBase");
+                    Assert.Equal("Arr2|0|0,Ext|10|0", Q(db, "select Name, CurrentType, Flag from DataType where Id in ('" + Ext + "','" + arr2 + "') order by Name"));
+                    Assert.Equal("x1|" + Ext + ",y1|" + arr2, Q(db, "select Id, Owner from StructItem where Id='x1' union select Id, Owner from ArrayItem where Id='y1'"));
+                }
+            });
+        }
+
+        [Fact]
         public void UserDataImportSkipsTypesTheDeviceHas()
         {
             Ui.Run(() =>
