@@ -1184,8 +1184,9 @@ namespace DeviceMan.Management
             IAsyncResult result= caller.BeginInvoke(new AsyncCallback(GetResult), null);
             _ScheduleTimer.Interval = 100;
             _ScheduleTimer.Enabled = true;
-            // Tick is subscribed on every click without being removed. After several exports,
-            // OnScheduleTimer may run more than once per tick.
+            // Tick is subscribed again on every click, so the earlier subscription is removed
+            // first and OnScheduleTimer runs once per tick.
+            _ScheduleTimer.Tick -= new EventHandler(OnScheduleTimer);
             _ScheduleTimer.Tick += new EventHandler(OnScheduleTimer);
             _ScheduleTimer.Start();
         }
@@ -1279,14 +1280,15 @@ namespace DeviceMan.Management
         }
 
         /// <summary>
-        /// Callback on the worker thread. It publishes the worker's result for the timer to pick
-        /// up.
+        /// Callback on the worker thread. It tells the timer that the worker has finished; a
+        /// worker that failed leaves nothing to export, so the timer only hides the loading image.
         /// </summary>
         private void GetResult(IAsyncResult result)
         {
             AsyncMethodCaller caller = (AsyncMethodCaller)((System.Runtime.Remoting.Messaging.AsyncResult)result).AsyncDelegate;
             bool ss = caller.EndInvoke(result);
-            syncResultIsTrue = ss; 
+            if (!ss) isChkExportSchTimer = 0;
+            syncResultIsTrue = true; 
         }
 
         /// <summary>
@@ -2396,7 +2398,7 @@ namespace DeviceMan.Management
                     {
                         DataView itemdatatype = dtDataTypeImt.DefaultView;
                         string ppid = dt.Rows[0]["Id"].ToString();
-                        string ppname = dt.Rows[0]["Name"].ToString();
+                        string ppname = dt.Rows[0]["Name"].ToString().Replace("'", "''");
                         itemdatatype.RowFilter = "Id='" + ppid + "' and Name='" + ppname + "'";
                         DataTable dtitemdatatype = itemdatatype.ToTable();
                         if (dtitemdatatype.Rows.Count > 0)
@@ -2449,7 +2451,7 @@ namespace DeviceMan.Management
                                         DataView data = dtEnumItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
                                         string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["Name"].ToString();
+                                        string ppowner1 = dt2.Rows[i]["Name"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and Name='" + ppowner1 + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2480,8 +2482,8 @@ namespace DeviceMan.Management
                                         DataView data = dtSmartBitItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
                                         string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["FalseName"].ToString();
-                                        string ppowner2 = dt2.Rows[i]["TrueName"].ToString();
+                                        string ppowner1 = dt2.Rows[i]["FalseName"].ToString().Replace("'", "''");
+                                        string ppowner2 = dt2.Rows[i]["TrueName"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and FalseName='" + ppowner1 + "' and TrueName='" + ppowner2 + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2512,7 +2514,7 @@ namespace DeviceMan.Management
                                         DataView data = dtDataItemImt.DefaultView;
                                         string uid = dt3.Rows[i]["Id"].ToString();
                                         string ppowner1 = dt3.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt3.Rows[i]["Name"].ToString();
+                                        string ppowner2 = dt3.Rows[i]["Name"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2541,7 +2543,7 @@ namespace DeviceMan.Management
                                         string uid = dt4.Rows[i]["Id"].ToString();
                                         string ppowner = dt4.Rows[i]["Owner"].ToString(); 
                                         string ppowner1 = dt4.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt4.Rows[i]["Name"].ToString();
+                                        string ppowner2 = dt4.Rows[i]["Name"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "' and Owner='" + ppowner + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2610,10 +2612,10 @@ namespace DeviceMan.Management
             {
                 data = dtDataItemExt.DefaultView;
                 id = dtDataItemImt.Rows[i]["Id"].ToString();
-                name = dtDataItemImt.Rows[i]["Name"].ToString();
+                name = dtDataItemImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 itemType = dtDataItemImt.Rows[i]["ItemType"].ToString();
-                // Values go into the RowFilter unescaped, so a quote in a name would break the
-                // filter expression.
+                // Names may hold a quote, so their quotes are doubled for the RowFilter
+                // expression.
                 data.RowFilter = "Id='" + id + "' and Name='" + name + "' and ItemType='" + itemType + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2629,7 +2631,7 @@ namespace DeviceMan.Management
             {
                 data = dtDataTypeExt.DefaultView;
                 id = dtDataTypeImt.Rows[i]["Id"].ToString();
-                name = dtDataTypeImt.Rows[i]["Name"].ToString();
+                name = dtDataTypeImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 data.RowFilter = "Id='" + id + "' and Name='" + name + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2663,7 +2665,7 @@ namespace DeviceMan.Management
                 data = dtEnumItemExt.DefaultView;
                 id = dtEnumItemImt.Rows[i]["Id"].ToString();
                 owner = dtEnumItemImt.Rows[i]["Owner"].ToString();
-                name = dtEnumItemImt.Rows[i]["Name"].ToString();
+                name = dtEnumItemImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 data.RowFilter = "Id='" + id + "' and Owner='" + owner + "' and Name='" + name + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2681,8 +2683,8 @@ namespace DeviceMan.Management
                 data = dtSmartBitItemExt.DefaultView;
                 id = dtSmartBitItemImt.Rows[i]["Id"].ToString();
                 owner = dtSmartBitItemImt.Rows[i]["Owner"].ToString();
-                falseName = dtSmartBitItemImt.Rows[i]["FalseName"].ToString();
-                trueName = dtSmartBitItemImt.Rows[i]["TrueName"].ToString();
+                falseName = dtSmartBitItemImt.Rows[i]["FalseName"].ToString().Replace("'", "''");
+                trueName = dtSmartBitItemImt.Rows[i]["TrueName"].ToString().Replace("'", "''");
                 data.RowFilter = "Id='" + id + "' and Owner='" + owner + "' and FalseName='" + falseName + "' and TrueName='" + trueName + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2700,7 +2702,7 @@ namespace DeviceMan.Management
                 data = dtStructItemExt.DefaultView;
                 id = dtStructItemImt.Rows[i]["Id"].ToString();
                 owner = dtStructItemImt.Rows[i]["Owner"].ToString();
-                name = dtStructItemImt.Rows[i]["Name"].ToString();
+                name = dtStructItemImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 itemType = dtStructItemImt.Rows[i]["ItemType"].ToString();
                 data.RowFilter = "Id='" + id + "' and Owner='" + owner + "' and Name='" + name + "' and ItemType='" + itemType + "'";
                 DataTable dtdata = data.ToTable();

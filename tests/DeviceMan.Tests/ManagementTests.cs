@@ -451,6 +451,23 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
         }
 
         [Fact]
+        public void UserDataExportThatFailsHidesTheLoadingImage()
+        {
+            Ui.Run(() =>
+            {
+                // A folder stands where the device's copy goes.
+                Directory.CreateDirectory(Path.Combine(Bin, "DBManagement", "DevA", "Device.db3"));
+                using (var main = OpenDevA())
+                using (var w = UserData())
+                {
+                    Check(w, "dataGridView1", "Rec");
+                    ClickAndWait(w, "button1_Click");
+                    Assert.Empty(Messages);
+                }
+            });
+        }
+
+        [Fact]
         public void UserDataRebuildCopiesTheTemplatesNewTypesWithTheirMembers()
         {
             Ui.Run(() =>
