@@ -67,12 +67,13 @@ namespace DeviceMan.Management
                 this.PaintBorder(graphics, clipBounds, cellBounds, cellStyle, advancedBorderStyle);
             }
 
-            // A cell counts as filled only when its value is boxed SelectedStatus.Selected; null
-            // or NoSelected draws an empty circle, and a value of another type makes the unboxing
-            // cast throw.
-            System.Windows.Forms.VisualStyles.RadioButtonState state =
-                (((value != null) && (SelectedStatus)value == SelectedStatus.Selected)) ?
-                    System.Windows.Forms.VisualStyles.RadioButtonState.CheckedNormal : System.Windows.Forms.VisualStyles.RadioButtonState.UncheckedNormal;
+            // A cell counts as filled when its value is SelectedStatus.Selected or true (the value
+            // a click leaves); anything else draws an empty circle. A cell with Enabled false
+            // draws the greyed glyph.
+            bool selected = SelectedStatus.Selected.Equals(value) || true.Equals(value);
+            System.Windows.Forms.VisualStyles.RadioButtonState state = this.Enabled ?
+                (selected ? System.Windows.Forms.VisualStyles.RadioButtonState.CheckedNormal : System.Windows.Forms.VisualStyles.RadioButtonState.UncheckedNormal) :
+                (selected ? System.Windows.Forms.VisualStyles.RadioButtonState.CheckedDisabled : System.Windows.Forms.VisualStyles.RadioButtonState.UncheckedDisabled);
 
             Size size = System.Windows.Forms.RadioButtonRenderer.GetGlyphSize(graphics, state);
             Point p = new Point(cellBounds.X,

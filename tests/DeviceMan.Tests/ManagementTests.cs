@@ -575,6 +575,32 @@ INSERT INTO ArrayItem (Id,ItemType,DataOrder,Owner) VALUES ('y1','{Int16}',0,'{a
             });
         }
 
+        // DataGridViewDisableCheckBoxCell
+
+        [Fact]
+        public void DisableCheckBoxCellPaintsAClickedCellAndADisabledOne()
+        {
+            Ui.Run(() =>
+            {
+                Func<object, bool, string> paint = (value, enabled) =>
+                {
+                    var r = new System.Drawing.Rectangle(0, 0, 40, 22);
+                    using (var bmp = new System.Drawing.Bitmap(40, 22))
+                    {
+                        using (var g = System.Drawing.Graphics.FromImage(bmp))
+                            Call(new DataGridViewDisableCheckBoxCell { Enabled = enabled }, "Paint", g, r, r, 0, DataGridViewElementStates.None, value, value, "",
+                                new DataGridViewCellStyle { BackColor = System.Drawing.Color.White }, new DataGridViewAdvancedBorderStyle(), DataGridViewPaintParts.All);
+                        return string.Join(",", Enumerable.Range(0, 40 * 22).Select(i => bmp.GetPixel(i % 40, i / 40).ToArgb()));
+                    }
+                };
+                // A click leaves true in the cell: drawn as selected.
+                Assert.Equal(paint(SelectedStatus.Selected, true), paint(true, true));
+                Assert.NotEqual(paint(false, true), paint(true, true));
+                Assert.NotEqual(paint(true, true), paint(true, false));
+                Assert.NotEqual(paint(false, true), paint(false, false));
+            });
+        }
+
         sealed class Ui
         {
             static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
