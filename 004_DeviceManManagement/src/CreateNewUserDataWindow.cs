@@ -1184,8 +1184,9 @@ namespace DeviceMan.Management
             IAsyncResult result= caller.BeginInvoke(new AsyncCallback(GetResult), null);
             _ScheduleTimer.Interval = 100;
             _ScheduleTimer.Enabled = true;
-            // Tick is subscribed on every click without being removed. After several exports,
-            // OnScheduleTimer may run more than once per tick.
+            // Tick is subscribed again on every click, so the earlier subscription is removed
+            // first and OnScheduleTimer runs once per tick.
+            _ScheduleTimer.Tick -= new EventHandler(OnScheduleTimer);
             _ScheduleTimer.Tick += new EventHandler(OnScheduleTimer);
             _ScheduleTimer.Start();
         }
@@ -1279,14 +1280,15 @@ namespace DeviceMan.Management
         }
 
         /// <summary>
-        /// Callback on the worker thread. It publishes the worker's result for the timer to pick
-        /// up.
+        /// Callback on the worker thread. It tells the timer that the worker has finished; a
+        /// worker that failed leaves nothing to export, so the timer only hides the loading image.
         /// </summary>
         private void GetResult(IAsyncResult result)
         {
             AsyncMethodCaller caller = (AsyncMethodCaller)((System.Runtime.Remoting.Messaging.AsyncResult)result).AsyncDelegate;
             bool ss = caller.EndInvoke(result);
-            syncResultIsTrue = ss; 
+            if (!ss) isChkExportSchTimer = 0;
+            syncResultIsTrue = true; 
         }
 
         /// <summary>
@@ -1478,8 +1480,8 @@ namespace DeviceMan.Management
 
         /// <summary>
         /// Copies the DataType row with this id from the template in textBox1 into the target
-        /// chosen by ty. It writes the first eight columns positionally, so the target table layout
-        /// must match.
+        /// chosen by ty. It reads the template's first eight columns by position and names them in
+        /// the insert, so a target with the Flag column takes its default.
         /// </summary>
         public  void InsertDataType(string id, string name, string currentType,int ty,string dvName)
         {
@@ -1538,7 +1540,7 @@ namespace DeviceMan.Management
                         {
                             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                             {
-                                string instr = "INSERT INTO DataType VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7)";
+                                string instr = "INSERT INTO DataType(Id,Name,CurrentType,EnumIntegerWidth,HexSize,VStringSize,BitStringWidth,SmartBitWidth) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7)";
                                 SetParameters(command, new object[] {
                                     id, 
                                     ds.Tables[0].Rows[i][1].ToString(), 
@@ -1573,8 +1575,9 @@ namespace DeviceMan.Management
 
         /// <summary>
         /// Copies the member rows owned by owner from the template into the target, depending on
-        /// type (0 array, 3 enum, 9 smart bit, 10 structure). The INSERT statements are positional,
-        /// so column counts must match the target tables.
+        /// type (0 array, 3 enum, 9 smart bit, 10 structure). The template's columns are read by
+        /// position and named in each INSERT; the columns left out (Flag and the later ones) take
+        /// their defaults.
         /// </summary>
         public  void InsertDataTypesss(string owner, string type,int ty,string dvName)
         {
@@ -1635,7 +1638,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO ArrayItem VALUES (@p0,@p1,@p2,@p3)";
+                                    string instr = "INSERT INTO ArrayItem(Id,ItemType,DataOrder,Owner) VALUES (@p0,@p1,@p2,@p3)";
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), owner });
                                     command.CommandText = instr;
                                     command.ExecuteNonQuery();
@@ -1688,7 +1691,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO EnumItem VALUES (@p0,@p1,@p2,@p3,@p4)";
+                                    string instr = "INSERT INTO EnumItem(Id,Name,Value,DataOrder,Owner) VALUES (@p0,@p1,@p2,@p3,@p4)";
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), ds.Tables[0].Rows[i][3].ToString(), owner });
                                     command.CommandText = instr;
                                     command.ExecuteNonQuery();
@@ -1741,7 +1744,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO SmartBitItem VALUES (@p0,@p1,@p2,@p3,@p4,@p5)";
+                                    string instr = "INSERT INTO SmartBitItem(Id,Bit,FalseName,TrueName,DataOrder,Owner) VALUES (@p0,@p1,@p2,@p3,@p4,@p5)";
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), ds.Tables[0].Rows[i][3].ToString(), ds.Tables[0].Rows[i][4].ToString(), owner });
                                     command.CommandText = instr;
                                     command.ExecuteNonQuery();
@@ -1794,7 +1797,7 @@ namespace DeviceMan.Management
                             {
                                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                                 {
-                                    string instr = "INSERT INTO StructItem VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8)";
+                                    string instr = "INSERT INTO StructItem(MaxNum,MinNum,Id,Name,ItemType,DataOrder,Owner,ReadAccessLevel,WriteAccessLevel) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8)";
                                     // Column 6 is replaced by the owner argument; the other
                                     // columns are copied as read.
                                     SetParameters(command, new object[] { ds.Tables[0].Rows[i][0].ToString(), ds.Tables[0].Rows[i][1].ToString(), ds.Tables[0].Rows[i][2].ToString(), ds.Tables[0].Rows[i][3].ToString(), ds.Tables[0].Rows[i][4].ToString(), ds.Tables[0].Rows[i][5].ToString(), owner, ds.Tables[0].Rows[i][7].ToString(), ds.Tables[0].Rows[i][8].ToString() });
@@ -2395,7 +2398,7 @@ namespace DeviceMan.Management
                     {
                         DataView itemdatatype = dtDataTypeImt.DefaultView;
                         string ppid = dt.Rows[0]["Id"].ToString();
-                        string ppname = dt.Rows[0]["Name"].ToString();
+                        string ppname = dt.Rows[0]["Name"].ToString().Replace("'", "''");
                         itemdatatype.RowFilter = "Id='" + ppid + "' and Name='" + ppname + "'";
                         DataTable dtitemdatatype = itemdatatype.ToTable();
                         if (dtitemdatatype.Rows.Count > 0)
@@ -2448,7 +2451,7 @@ namespace DeviceMan.Management
                                         DataView data = dtEnumItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
                                         string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["Name"].ToString();
+                                        string ppowner1 = dt2.Rows[i]["Name"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and Name='" + ppowner1 + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2479,8 +2482,8 @@ namespace DeviceMan.Management
                                         DataView data = dtSmartBitItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
                                         string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["FalseName"].ToString();
-                                        string ppowner2 = dt2.Rows[i]["TrueName"].ToString();
+                                        string ppowner1 = dt2.Rows[i]["FalseName"].ToString().Replace("'", "''");
+                                        string ppowner2 = dt2.Rows[i]["TrueName"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and FalseName='" + ppowner1 + "' and TrueName='" + ppowner2 + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2511,7 +2514,7 @@ namespace DeviceMan.Management
                                         DataView data = dtDataItemImt.DefaultView;
                                         string uid = dt3.Rows[i]["Id"].ToString();
                                         string ppowner1 = dt3.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt3.Rows[i]["Name"].ToString();
+                                        string ppowner2 = dt3.Rows[i]["Name"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2540,7 +2543,7 @@ namespace DeviceMan.Management
                                         string uid = dt4.Rows[i]["Id"].ToString();
                                         string ppowner = dt4.Rows[i]["Owner"].ToString(); 
                                         string ppowner1 = dt4.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt4.Rows[i]["Name"].ToString();
+                                        string ppowner2 = dt4.Rows[i]["Name"].ToString().Replace("'", "''");
                                         data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "' and Owner='" + ppowner + "'";
 
                                         DataTable dtdata = data.ToTable();
@@ -2609,10 +2612,10 @@ namespace DeviceMan.Management
             {
                 data = dtDataItemExt.DefaultView;
                 id = dtDataItemImt.Rows[i]["Id"].ToString();
-                name = dtDataItemImt.Rows[i]["Name"].ToString();
+                name = dtDataItemImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 itemType = dtDataItemImt.Rows[i]["ItemType"].ToString();
-                // Values go into the RowFilter unescaped, so a quote in a name would break the
-                // filter expression.
+                // Names may hold a quote, so their quotes are doubled for the RowFilter
+                // expression.
                 data.RowFilter = "Id='" + id + "' and Name='" + name + "' and ItemType='" + itemType + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2628,7 +2631,7 @@ namespace DeviceMan.Management
             {
                 data = dtDataTypeExt.DefaultView;
                 id = dtDataTypeImt.Rows[i]["Id"].ToString();
-                name = dtDataTypeImt.Rows[i]["Name"].ToString();
+                name = dtDataTypeImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 data.RowFilter = "Id='" + id + "' and Name='" + name + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2662,7 +2665,7 @@ namespace DeviceMan.Management
                 data = dtEnumItemExt.DefaultView;
                 id = dtEnumItemImt.Rows[i]["Id"].ToString();
                 owner = dtEnumItemImt.Rows[i]["Owner"].ToString();
-                name = dtEnumItemImt.Rows[i]["Name"].ToString();
+                name = dtEnumItemImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 data.RowFilter = "Id='" + id + "' and Owner='" + owner + "' and Name='" + name + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2680,8 +2683,8 @@ namespace DeviceMan.Management
                 data = dtSmartBitItemExt.DefaultView;
                 id = dtSmartBitItemImt.Rows[i]["Id"].ToString();
                 owner = dtSmartBitItemImt.Rows[i]["Owner"].ToString();
-                falseName = dtSmartBitItemImt.Rows[i]["FalseName"].ToString();
-                trueName = dtSmartBitItemImt.Rows[i]["TrueName"].ToString();
+                falseName = dtSmartBitItemImt.Rows[i]["FalseName"].ToString().Replace("'", "''");
+                trueName = dtSmartBitItemImt.Rows[i]["TrueName"].ToString().Replace("'", "''");
                 data.RowFilter = "Id='" + id + "' and Owner='" + owner + "' and FalseName='" + falseName + "' and TrueName='" + trueName + "'";
                 DataTable dtdata = data.ToTable();
                 if (dtdata.Rows.Count > 0)
@@ -2699,7 +2702,7 @@ namespace DeviceMan.Management
                 data = dtStructItemExt.DefaultView;
                 id = dtStructItemImt.Rows[i]["Id"].ToString();
                 owner = dtStructItemImt.Rows[i]["Owner"].ToString();
-                name = dtStructItemImt.Rows[i]["Name"].ToString();
+                name = dtStructItemImt.Rows[i]["Name"].ToString().Replace("'", "''");
                 itemType = dtStructItemImt.Rows[i]["ItemType"].ToString();
                 data.RowFilter = "Id='" + id + "' and Owner='" + owner + "' and Name='" + name + "' and ItemType='" + itemType + "'";
                 DataTable dtdata = data.ToTable();
@@ -2875,7 +2878,7 @@ namespace DeviceMan.Management
                 if (dataGridView2.Rows[i].DefaultCellStyle.BackColor == Color.Blue || dataGridView2.Rows[i].DefaultCellStyle.BackColor == Color.White)
                 {
                     rows3++;
-                    InsertDataType(dataGridView2.Rows[i].Cells[0].Value.ToString(), dataGridView2.Rows[i].Cells[1].Value.ToString(), dataGridView2.Rows[i].Cells[2].Value.ToString(), 0, null);
+                    InsertDataType(dataGridView2.Rows[i].Cells[1].Value.ToString(), dataGridView2.Rows[i].Cells[2].Value.ToString(), dataGridView2.Rows[i].Cells[3].Value.ToString(), 0, null);
                     arryDgv2BlueRow.Add(i.ToString());
                 }
             }

@@ -359,6 +359,34 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
             });
         }
 
+        [Fact]
+        public void LibraryCopiesASubfolderAndAFolderWithSubfoldersIntoADevice()
+        {
+            Ui.Run(() =>
+            {
+                Directory.CreateDirectory(Path.Combine(Work, "Lib1", "deep"));
+                File.WriteAllText(Path.Combine(Work, "Lib1", "deep", "yd.db3.1"), "");
+                using (var lib = LibraryWithImport("Lib1"))
+                {
+                    // A subfolder of the import folder is copied as a folder.
+                    Pick(lib, "treeView2", Node(lib, "treeView2", @"Lib1\deep"));
+                    Pick(lib, "treeView1", Node(lib, "treeView1", "Devices"));
+                    Click(lib, "button3_Click");
+                    Answer = DialogResult.No;
+                    Pick(lib, "treeView2", Node(lib, "treeView2", "Lib1"));
+                    Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\DevA"));
+                    Click(lib, "button3_Click");
+                    Assert.Equal("Devices(DevA(Device.db3 Device.db3.7 deep(yd.db3.1)) deep(yd.db3.1))", Tree(lib, "treeView1"));
+                    Pick(lib, "treeView2", Node(lib, "treeView2", "Lib1"));
+                    Pick(lib, "treeView1", Node(lib, "treeView1", @"Devices\deep"));
+                    Click(lib, "button4_Click");
+                    Assert.Equal("Devices(DevA(Device.db3 Device.db3.7 deep(yd.db3.1)) deep(Device.db3 Device.db3.7 deep(yd.db3.1) yd.db3.1))", Tree(lib, "treeView1"));
+                    Assert.Equal("", Tree(lib, "treeView2"));
+                    Assert.False(Directory.Exists(Path.Combine(Work, "Lib1")));
+                }
+            });
+        }
+
 
         // CreateNewUserDataWindow
 
@@ -418,6 +446,49 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                     F<DataGridView>(w, "dataGridView2").CurrentCell = Rows(w, "dataGridView2").First(r => r.Cells[2].Value.ToString() == "Mode").Cells[1];
                     F<CheckBox>(w, "checkBox1").Checked = false;
                     Assert.Equal("Rec", Names(w, "dataGridView2", visibleOnly: true));
+                }
+            });
+        }
+
+        [Fact]
+        public void UserDataExportThatFailsHidesTheLoadingImage()
+        {
+            Ui.Run(() =>
+            {
+                // A folder stands where the device's copy goes.
+                Directory.CreateDirectory(Path.Combine(Bin, "DBManagement", "DevA", "Device.db3"));
+                using (var main = OpenDevA())
+                using (var w = UserData())
+                {
+                    Check(w, "dataGridView1", "Rec");
+                    ClickAndWait(w, "button1_Click");
+                    Assert.Empty(Messages);
+                }
+            });
+        }
+
+        [Fact]
+        public void UserDataRebuildCopiesTheTemplatesNewTypesWithTheirMembers()
+        {
+            Ui.Run(() =>
+            {
+                string tpl = Path.Combine(Work, "Tpl.db3"), arr2 = "c0000000-0000-0000-0000-000000000001";
+                MakeDb(tpl, TemplateRows + $@"
+INSERT INTO DataType (Id,Name,CurrentType) VALUES ('{arr2}','Arr2',0);
+INSERT INTO ArrayItem (Id,ItemType,DataOrder,Owner) VALUES ('y1','{Int16}',0,'{arr2}');");
+                using (var main = OpenDevA())
+                using (var w = UserData())
+                {
+                    ChooseTemplate(w, tpl);
+                    // The rows the device lacks, as the comparison marks them.
+                    foreach (DataGridViewRow r in Rows(w, "dataGridView2").Where(r => r.Cells[2].Value.ToString() != "Mode"))
+                        r.DefaultCellStyle.BackColor = System.Drawing.Color.Blue;
+                    w.BinddataGridView1AnddataGridView2(F<DataGridView>(w, "dataGridView2"));
+                    w.InsertDataTypesss(Ext, "10", 0, null);
+                    w.InsertDataTypesss(arr2, "0", 0, null);
+                    string db = Dev("NewGD6XDataBase");
+                    Assert.Equal("Arr2|0|0,Ext|10|0", Q(db, "select Name, CurrentType, Flag from DataType where Id in ('" + Ext + "','" + arr2 + "') order by Name"));
+                    Assert.Equal("x1|" + Ext + ",y1|" + arr2, Q(db, "select Id, Owner from StructItem where Id='x1' union select Id, Owner from ArrayItem where Id='y1'"));
                 }
             });
         }
@@ -501,6 +572,32 @@ INSERT INTO StructItem (Id,Name,ItemType,DataOrder,Owner) VALUES ('x1','mode','{
                     Click(main, "saveItem_Click");
                     Assert.Equal("", Q(Dev("DevA"), "select Id from DataType where Name='Label'"));
                 }
+            });
+        }
+
+        // DataGridViewDisableCheckBoxCell
+
+        [Fact]
+        public void DisableCheckBoxCellPaintsAClickedCellAndADisabledOne()
+        {
+            Ui.Run(() =>
+            {
+                Func<object, bool, string> paint = (value, enabled) =>
+                {
+                    var r = new System.Drawing.Rectangle(0, 0, 40, 22);
+                    using (var bmp = new System.Drawing.Bitmap(40, 22))
+                    {
+                        using (var g = System.Drawing.Graphics.FromImage(bmp))
+                            Call(new DataGridViewDisableCheckBoxCell { Enabled = enabled }, "Paint", g, r, r, 0, DataGridViewElementStates.None, value, value, "",
+                                new DataGridViewCellStyle { BackColor = System.Drawing.Color.White }, new DataGridViewAdvancedBorderStyle(), DataGridViewPaintParts.All);
+                        return string.Join(",", Enumerable.Range(0, 40 * 22).Select(i => bmp.GetPixel(i % 40, i / 40).ToArgb()));
+                    }
+                };
+                // A click leaves true in the cell: drawn as selected.
+                Assert.Equal(paint(SelectedStatus.Selected, true), paint(true, true));
+                Assert.NotEqual(paint(false, true), paint(true, true));
+                Assert.NotEqual(paint(true, true), paint(true, false));
+                Assert.NotEqual(paint(false, true), paint(false, false));
             });
         }
 
