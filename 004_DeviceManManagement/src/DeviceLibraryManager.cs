@@ -317,7 +317,7 @@ namespace DeviceMan.Management
                 {
                     fileInfo.Delete();
                 }
-                else
+                else if (Directory.Exists(dirPath))
                 {
                     // The folder could not be deleted: the caller keeps its node.
                     throw;
