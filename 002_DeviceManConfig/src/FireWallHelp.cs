@@ -27,11 +27,10 @@ namespace DeviceMan.Config
             netOPort.Scope = NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
             netOPort.Enabled = true;
             bool isExit = false;
-            // Compares COM object references, so a freshly created port never matches an existing
-            // entry and isExit stays false.
+            // An open port with the same number and protocol counts as the same port.
             foreach (INetFwOpenPort tempPort in netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts)
             {
-                if (netOPort == tempPort)
+                if (netOPort.Port == tempPort.Port && netOPort.Protocol == tempPort.Protocol)
                 {
                     isExit = true;
                     break;

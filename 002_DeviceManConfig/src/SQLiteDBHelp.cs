@@ -179,15 +179,15 @@ namespace DeviceMan.Config
                     }
                     catch
                     {
-                        // Failures roll back and are then swallowed by the outer catch, so a
-                        // missing Float row is not reported.
+                        // Failures roll back and pass on to the caller, as the ALTERs' errors do.
                         trans.Rollback();
+                        throw;
                     }
                 }
             }
             catch (Exception )
             {
-                
+                throw;
             }
         }
         /// <summary>
