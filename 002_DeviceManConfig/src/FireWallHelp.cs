@@ -10,7 +10,7 @@ namespace DeviceMan.Config
             // Uses the late-bound Windows Firewall COM manager. Setting policy normally needs
             // administrator rights, or the COM calls throw.
             Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
-            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(objectType);
             Type objectTypeport = Type.GetTypeFromProgID("HNetCfg.FwOpenPort");
             INetFwOpenPort netOPort = (INetFwOpenPort)Activator.CreateInstance(objectTypeport);
             netOPort.Name = name;
@@ -26,25 +26,25 @@ namespace DeviceMan.Config
             }
             netOPort.Scope = NET_FW_SCOPE_.NET_FW_SCOPE_ALL;
             netOPort.Enabled = true;
-            bool isExit = false;
+            bool isExist = false;
             // An open port with the same number and protocol counts as the same port.
-            foreach (INetFwOpenPort tempPort in netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts)
+            foreach (INetFwOpenPort tempPort in netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts)
             {
                 if (netOPort.Port == tempPort.Port && netOPort.Protocol == tempPort.Protocol)
                 {
-                    isExit = true;
+                    isExist = true;
                     break;
                 }
             }
-            if (isExit)
+            if (isExist)
             {
                 MessageBox.Show("exist");
             }
-            if (!isExit)
+            if (!isExist)
             {
                 // Adding a port whose number and protocol already exist replaces that entry in the
                 // current profile.
-                netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts.Add(netOPort);
+                netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts.Add(netOPort);
             }
 
         }
@@ -54,7 +54,7 @@ namespace DeviceMan.Config
         public static void NetFwAddApps(string name, string executablePath)
         {
             Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
-            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(objectType);
 
             // Applications are keyed by ProcessImageFileName, so a second call with the same path
             // overwrites the name and enabled state.
@@ -64,32 +64,32 @@ namespace DeviceMan.Config
             netApp.Name = name;
             netApp.ProcessImageFileName = executablePath;
             netApp.Enabled = true;
-            netAuthApp.LocalPolicy.CurrentProfile.AuthorizedApplications.Add(netApp);
+            netFwMgr.LocalPolicy.CurrentProfile.AuthorizedApplications.Add(netApp);
         }
         //删除端口
-        public static void NetFwDelApps(int port, string protocol)
+        public static void NetFwDelPorts(int port, string protocol)
 
         {
             Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
-            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(objectType);
             // Matching here ignores case, the same as the ToUpper check when adding, so ports
             // added as "tcp" are removed as TCP.
             if (string.Equals(protocol, "TCP", StringComparison.OrdinalIgnoreCase))
             {
-                netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP);
+                netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_TCP);
             }
             else
             {
-                netAuthApp.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP);
+                netFwMgr.LocalPolicy.CurrentProfile.GloballyOpenPorts.Remove(port, NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP);
             }
         }
         //删除应用
         public static void NetFwDelApps(string executablePath)
         {
             Type objectType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
-            INetFwMgr netAuthApp = (INetFwMgr)Activator.CreateInstance(objectType);
+            INetFwMgr netFwMgr = (INetFwMgr)Activator.CreateInstance(objectType);
             // Removal is by executable path only, and the name given when adding plays no part.
-            netAuthApp.LocalPolicy.CurrentProfile.AuthorizedApplications.Remove(executablePath);
+            netFwMgr.LocalPolicy.CurrentProfile.AuthorizedApplications.Remove(executablePath);
         }
     }
 }
