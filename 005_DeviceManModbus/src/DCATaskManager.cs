@@ -266,8 +266,7 @@ namespace DeviceMan.Modbus
 
         public bool Connect()
         {
-            bool b = _Comm.Open();
-            return b;
+            return _Comm.Open();
         }
         public void Disconnect() { _Comm.Close(); }
 
@@ -275,7 +274,7 @@ namespace DeviceMan.Modbus
         {
             // Rejects replies whose function code, with the exception bit masked off, differs from
             // the request's.
-            int func = (int)buf[1];
+            int func = buf[1];
             if ((func & 0x7F) != _ReqFr.Fun) return false;
             // An exception reply is 5 bytes: address, function|0x80, exception code and CRC.
             if ((func & 0x80) > 0 && cbBuf >= 5)
@@ -287,7 +286,7 @@ namespace DeviceMan.Modbus
                     // Read replies are address, function, byte count, data and CRC. For example, a
                     // byte count of 4 needs 9 bytes.
                     return (cbBuf >= buf[2] + 5)
-                        && ModbusCRC.isCRCOK(ref buf, 0, ((int)buf[2] + 5));
+                        && ModbusCRC.isCRCOK(ref buf, 0, buf[2] + 5);
                 case 0x05: case 0x06: case 0x0F: case 0x10:
                     // Write replies have a fixed size of 8 bytes: address, function, 4 data bytes
                     // and CRC.

@@ -66,7 +66,7 @@ namespace DeviceMan.Modbus
             int i = 0;
             if (!fr.bValid || !(fr is ModbusDCAFrame)) return 0;
             ModbusDCAFrame f = (fr as ModbusDCAFrame);
-            buf[i++] = (byte)f.Addr;
+            buf[i++] = f.Addr;
             // Masks the exception bit so a request never goes out as an exception code.
             buf[i++] = (byte)(f.Fun & 0x7F);
 
