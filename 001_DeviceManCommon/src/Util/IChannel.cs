@@ -85,18 +85,15 @@ namespace DeviceMan.Common.Util
     public struct TCommCodeHead
     {
         /// <summary>
-        /// Flag, CommNo and Size are kept as plain ints with default layout, unlike
-        /// TSettingFileHead, which declares sequential layout for marshalling.
+        /// 标志
         /// </summary>
         public int Flag;
         /// <summary>
-        /// CommNo sits between Flag and Size; reordering these fields changes any code that reads
-        /// or writes them positionally.
+        /// 通道号
         /// </summary>
         public int CommNo;
         /// <summary>
-        /// Size is a signed int, so readers should reject negative values before using it as a
-        /// length.
+        /// 大小
         /// </summary>
         public int Size;
     }
