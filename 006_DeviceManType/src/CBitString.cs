@@ -46,7 +46,7 @@ namespace DeviceMan.Type
                 for(Int32 j=0; j<8; j++)
                 {
 
-                    if((((Byte)b[offset+i])&(1<<j))!=0)
+                    if((b[offset+i]&(1<<j))!=0)
                     {
                         s += "1";
                     }
