@@ -282,22 +282,22 @@ namespace DeviceMan.Type
             int index = s.IndexOf('[');
             int lindex = s.LastIndexOf(']');
             var Names = new System.Collections.Generic.List<string>();
-            int nFlag = 0;
+            int nDepth = 0;
             for (int i = index; index >= 0 && i < lindex + 1; i++)
             {
                 if (s[i] == '[')
                 {
-                    nFlag++;
+                    nDepth++;
                 }
-                else if (nFlag == 1 && s[i] == '|')
+                else if (nDepth == 1 && s[i] == '|')
                 {
                     Names.Add(s.Substring(index + 1, i - index - 1));
                     index = i;
                 }
                 else if (s[i] == ']')
                 {
-                    nFlag--;
-                    if (nFlag == 0)
+                    nDepth--;
+                    if (nDepth == 0)
                     {
                         Names.Add(s.Substring(index + 1, i - index - 1));
                         index = i;
