@@ -9,7 +9,6 @@ namespace DeviceMan.Type
     /// </summary>
     public class CObject : IDisposable, ICloneable
     {
-        private const string FILE_NAME = "Cbj.txt";
         public enum ValueState
         {
             Offline = 0,
