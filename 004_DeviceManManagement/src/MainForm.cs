@@ -7,7 +7,7 @@ using DeviceMan.ORM.Device;
 namespace DeviceMan.Management
 {
     /// <summary>
-    /// The main window: a menu that reaches every job. Devices lists the device folders under
+    /// The main window, a menu bar over a status line. Devices lists the device folders under
     /// Devices/ (those holding a Device.db3); choosing one opens it as the active device, working
     /// on the copy Device.db3.tmp. Save copies that working copy back over Device.db3. Device
     /// library opens DeviceLibraryManager, User data types opens CreateNewUserDataWindow (only with

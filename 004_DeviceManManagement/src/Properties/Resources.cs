@@ -3,8 +3,8 @@ using System.Drawing;
 namespace DeviceMan.Management.Properties
 {
     /// <summary>
-    /// The images the windows show. The original art is not in the project, so each one is a blank
-    /// placeholder of the size it is shown at, drawn in code.
+    /// The images the windows show. Each one is a blank image of the size it is shown at, drawn
+    /// in code.
     /// </summary>
     internal static class Resources
     {
