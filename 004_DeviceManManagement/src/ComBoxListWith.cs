@@ -36,7 +36,7 @@ namespace DeviceMan.Management
                 {
                     // Items are measured after trimming, so leading and trailing spaces never
                     // widen the list.
-                    newWidth = (int)g.MeasureString(((string)cmb.GetItemText(cmb.Items[i])).Trim(), font).Width
+                    newWidth = (int)g.MeasureString(cmb.GetItemText(cmb.Items[i]).Trim(), font).Width
                         + vertScrollBarWidth;
                     // The drop-down is never made narrower than the combo box itself.
                     if (width < newWidth)

@@ -99,18 +99,18 @@ namespace DeviceMan.Management
                 for (int i = 0; i < subDir.Length; i++)
                 {
                     DirectoryInfo item = subDir[i];
-                    TreeNode newNode = new TreeNode(item.Name.ToString());
-                    newNode.Tag = item.Name.ToString();
+                    TreeNode newNode = new TreeNode(item.Name);
+                    newNode.Tag = item.Name;
                     // Children are filled in before the node is attached, so the whole subtree is
                     // built before it is added to the tree.
-                    GetFileInfo(filePath + "\\" + item.Name.ToString(), newNode);
+                    GetFileInfo(filePath + "\\" + item.Name, newNode);
                     node.Nodes.Add(newNode);
 
                     // The device in use is drawn in red. It is matched by folder name, with the
                     // device name trimmed of spaces.
                     if (ApplicationContext.ActiveDevice != null)
                     {
-                        if (item.Name.ToString() == ApplicationContext.ActiveDevice.Name.Trim())
+                        if (item.Name == ApplicationContext.ActiveDevice.Name.Trim())
                         {
                             newNode.ForeColor = Color.Red;
                         }
@@ -123,8 +123,8 @@ namespace DeviceMan.Management
                 {
                     FileInfo itemFile = dirFile[j];
                     TreeNode newNodeFile = new TreeNode();
-                    newNodeFile.Text = itemFile.Name.ToString();
-                    newNodeFile.Tag = itemFile.Name.ToString();
+                    newNodeFile.Text = itemFile.Name;
+                    newNodeFile.Tag = itemFile.Name;
                     node.Nodes.Add(newNodeFile);
                 }
             }
