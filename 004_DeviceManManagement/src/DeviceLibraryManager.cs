@@ -39,10 +39,10 @@ namespace DeviceMan.Management
         private static string locatPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
         /// <summary>
         /// Row counter for listView1, shared by every instance because it is static. FindFile
-        /// treats row j as the row it has just added, so this only lines up while j equals the
-        /// number of items in the list.
+        /// treats row listRow as the row it has just added, so this only lines up while listRow
+        /// equals the number of items in the list.
         /// </summary>
-        private static int j = 0;
+        private static int listRow = 0;
 
         /// <summary>
         /// Text of the local node to expand again after the tree is rebuilt. It holds a device name
@@ -155,8 +155,8 @@ namespace DeviceMan.Management
                 foreach (FileInfo myfile in Files)//遍历目录中文件
                 {
                     listView1.Items.Add(dir + myfile.ToString());
-                    listView1.Items[j].SubItems.Add(myfile.Length.ToString());
-                    j++;
+                    listView1.Items[listRow].SubItems.Add(myfile.Length.ToString());
+                    listRow++;
                 }
                 listView1.EndUpdate();
             }
@@ -465,15 +465,15 @@ namespace DeviceMan.Management
                 {
                     destination = destination + "\\" + treeView2.SelectedNode.Text;
                 }
-                FileInfo aa = new FileInfo(destination);
+                FileInfo target = new FileInfo(destination);
                 string str = new SelectLanguage11().getMsg_MessageBox("MgbxCopyMg", "DeviceLibraryManager");
                 string str1 = new SelectLanguage11().getMsg_MessageBox("MgbxDelTitle_Info", "DeviceLibraryManager");
                 string Mgbxstr = new SelectLanguage11().getMsg_MessageBox("MgbxCopyDoneMg", "DeviceLibraryManager");
                 // The user is asked before an existing file is replaced. Saying No leaves
                 // everything unchanged.
-                if (aa.Exists)
+                if (target.Exists)
                 {
-                    if (MessageBoxEx.Show(this, "[" + aa.Name + "]" + str,
+                    if (MessageBoxEx.Show(this, "[" + target.Name + "]" + str,
                         str1, MessageBoxButtons.YesNo,
                         MessageBoxIcon.Asterisk) != DialogResult.Yes)
                     {
@@ -566,13 +566,13 @@ namespace DeviceMan.Management
                 {
                     destination = destination + "\\" + treeView2.SelectedNode.Text;
                 }
-                FileInfo aa = new FileInfo(destination);
+                FileInfo target = new FileInfo(destination);
                 string str = new SelectLanguage11().getMsg_MessageBox("MgbxCopyMg", "DeviceLibraryManager");
                 string str1 = new SelectLanguage11().getMsg_MessageBox("MgbxDelTitle_Info", "DeviceLibraryManager");
                 string Mgbxstr = new SelectLanguage11().getMsg_MessageBox("MgbxCutDoneMg", "DeviceLibraryManager");
-                if (aa.Exists)
+                if (target.Exists)
                 {
-                    if (MessageBoxEx.Show(this, "[" + aa.Name + "]" + str,
+                    if (MessageBoxEx.Show(this, "[" + target.Name + "]" + str,
                         str1, MessageBoxButtons.YesNo,
                         MessageBoxIcon.Asterisk) != DialogResult.Yes)
                     {
