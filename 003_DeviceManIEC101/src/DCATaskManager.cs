@@ -45,7 +45,7 @@ namespace DeviceMan.IEC101
         public void Dispose()
         {
             Disconnect();
-            ((IDisposable)_Comm).Dispose();
+            _Comm.Dispose();
         }
 
         public int State

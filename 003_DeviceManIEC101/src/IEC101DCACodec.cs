@@ -76,7 +76,7 @@ namespace DeviceMan.IEC101
                 sum = (byte)0;
                 while (pos < count - 2)
                     sum += buf[offset + pos++];
-                buf[offset + count - 2] = (byte)(sum);
+                buf[offset + count - 2] = sum;
                 return true;
             }
 
@@ -85,7 +85,7 @@ namespace DeviceMan.IEC101
             sum = (byte)0;
             while (pos < count - 2)
                 sum += buf[offset + pos++];
-            buf[offset + count - 2] = (byte)sum;
+            buf[offset + count - 2] = sum;
 
             return true;
         }
