@@ -220,8 +220,7 @@ namespace DeviceMan.IEC101
 
         public bool Connect()
         {
-            bool ret = _Comm.Open();
-            return ret;
+            return _Comm.Open();
         }
 
         public void Disconnect()
