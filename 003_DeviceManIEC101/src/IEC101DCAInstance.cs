@@ -620,7 +620,7 @@ namespace DeviceMan.IEC101
                     f.fFCV = false;
 
                     // 链路召唤
-                    f.fun = 9;
+                    f.fun = IEC101Frame.Fun_Request_State;
 
                     f.bValid = true;
                 }
@@ -633,7 +633,7 @@ namespace DeviceMan.IEC101
                     // 固定帧中FCV/FCB无效
                     f.fFCV = false;
 
-                    f.fun = 0;
+                    f.fun = IEC101Frame.Fun_Reset;
                     // Resetting the link clears the frame count bit, so the first variable frame
                     // after the reset goes out with FCB = 0.
                     _FCB = false;
@@ -647,7 +647,7 @@ namespace DeviceMan.IEC101
                     f.fFCV = true;
                     f.fFCB = _FCB;
 
-                    f.fun = 10;
+                    f.fun = IEC101Frame.Fun_Req_Class1;
 
                     // 换状态
                     _FCB = !_FCB;
@@ -662,12 +662,12 @@ namespace DeviceMan.IEC101
                     f.fFCB = _FCB;
 
                     // 用户数据
-                    f.fun = 3;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
                     
                     // 激活
-                    f.cot = 6;
+                    f.cot = IEC101Frame.Cot_Act;
 
-                    f.asduType = 115;
+                    f.asduType = IEC101Frame.ASDU_WriteSetting;
                     f.sq = true;
                     // infoCount is the number of 16-bit registers being written. Each register
                     // takes 2 bytes after the address, so writing 4 registers from 0x0120 gives an
@@ -707,10 +707,10 @@ namespace DeviceMan.IEC101
                     f.fFCV = true;
                     f.fFCB = _FCB;
 
-                    f.fun = 3;
-                    f.cot = 6;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
+                    f.cot = IEC101Frame.Cot_Act;
 
-                    f.asduType = 114;
+                    f.asduType = IEC101Frame.ASDU_ReadSetting;
                     f.sq = true;
                     // A read request carries one object: the first register address followed by a
                     // 16-bit register count, low byte first.
@@ -739,11 +739,11 @@ namespace DeviceMan.IEC101
                     f.fFCV = true;
                     f.fFCB = _FCB;
 
-                    f.fun = 3;
-                    f.cot = 6;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
+                    f.cot = IEC101Frame.Cot_Act;
 
                     // 单命令
-                    f.asduType = 45;
+                    f.asduType = IEC101Frame.C_SC_NA_1;
                     f.sq = false;
                     f.infoCount = 1;
 
@@ -793,11 +793,11 @@ namespace DeviceMan.IEC101
                     f.fFCV = true;
                     f.fFCB = _FCB;
 
-                    f.fun = 3;
-                    f.cot = 6;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
+                    f.cot = IEC101Frame.Cot_Act;
 
                     // 单命令
-                    f.asduType = 45;
+                    f.asduType = IEC101Frame.C_SC_NA_1;
                     f.sq = false;
                     f.infoCount = 1;
 
@@ -841,10 +841,10 @@ namespace DeviceMan.IEC101
                     f.fFCV = true;
                     f.fFCB = _FCB;
 
-                    f.fun = 3;
-                    f.cot = 6;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
+                    f.cot = IEC101Frame.Cot_Act;
 
-                    f.asduType = 48;
+                    f.asduType = IEC101Frame.C_SE_NA_1;
                     f.sq = false;
                     f.infoCount = 1;
 
@@ -887,11 +887,11 @@ namespace DeviceMan.IEC101
                     f.fFCV = true;
                     f.fFCB = _FCB;
 
-                    f.fun = 3;
-                    f.cot = 6;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
+                    f.cot = IEC101Frame.Cot_Act;
 
                     // 总召唤命令
-                    f.asduType = 100;
+                    f.asduType = IEC101Frame.C_IC_NA_1;
                     f.infoCount = 1;
 
                     len = 0;
@@ -900,7 +900,7 @@ namespace DeviceMan.IEC101
                     f.infoData[len + 1] = 0;
                     len += _InfoAddrLen;
                     // 召唤限定词
-                    f.infoData[len++] = 20; 
+                    f.infoData[len++] = IEC101Frame.QOI_RESPOND_ALL; 
                     f.infoLength = len;
 
                     // 换状态
@@ -913,11 +913,11 @@ namespace DeviceMan.IEC101
                     f.bRW = true;
                     f.fFCV = true;
                     f.fFCB = _FCB;
-                    f.fun = 3;
-                    f.cot = 6;
+                    f.fun = IEC101Frame.Fun_Data_Xmit;
+                    f.cot = IEC101Frame.Cot_Act;
 
                     // 时钟同步命令
-                    f.asduType = 103;
+                    f.asduType = IEC101Frame.C_CS_NA_1;
                     f.infoCount = 1;
 
                     len = 0;
@@ -956,7 +956,7 @@ namespace DeviceMan.IEC101
                 if (f.bValid)
                 {
                     // 发送报文
-                    _TaskMgr.Send(f, f.fun != 4);
+                    _TaskMgr.Send(f, f.fun != IEC101Frame.Fun_Silence_Data_Xmit);
                 }
             }
         }
@@ -989,11 +989,11 @@ namespace DeviceMan.IEC101
             if (!res.isShortMsg)
             {
                 // 数据帧
-                if (res.fun == 8)   // 用户数据响应
+                if (res.fun == IEC101Frame.ACK_User_Data)   // 用户数据响应
                 {
                     switch (res.asduType)
                     {
-                        case 1:	// 单点信息
+                        case IEC101Frame.M_SP_NA_1:	// 单点信息
                             {
                                 len = 0;
 
@@ -1075,7 +1075,7 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 9: // 测量值
+                        case IEC101Frame.M_ME_NA_1: // 测量值
                             {
                                 len = 0;
 
@@ -1150,7 +1150,7 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 15:	// 电度量
+                        case IEC101Frame.M_IT_NA_1:	// 电度量
                             {
                                 len = 0;
 
@@ -1230,7 +1230,7 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 30:	// 带时标的单点信息(SOE)
+                        case IEC101Frame.M_SP_TB_1:	// 带时标的单点信息(SOE)
                             {
                                 len = 0;
 
@@ -1323,9 +1323,9 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 42:    // 读定值响应
+                        case IEC101Frame.ASDU_SettingData:    // 读定值响应
                             {
-                                if (res.cot == 7)
+                                if (res.cot == IEC101Frame.Cot_Actcon)
                                 {
                                     // Only a positive activation confirmation (cause 7) counts. A
                                     // negative confirmation fails the request, and the
@@ -1373,9 +1373,9 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 45:    // 遥控
+                        case IEC101Frame.C_SC_NA_1:    // 遥控
                             {
-                                if (res.cot == 7)
+                                if (res.cot == IEC101Frame.Cot_Actcon)
                                 {
                                     if (res.pn)
                                     {
@@ -1391,7 +1391,7 @@ namespace DeviceMan.IEC101
                                         _TaskStates[DO_CTRL].SubState = SUB_DO_WAIT_TERM;
                                     }
                                 }
-                                else if (res.cot == 10)
+                                else if (res.cot == IEC101Frame.Cot_Actterm)
                                 {
                                     if (_TaskStates[DO_CTRL].SubState == SUB_DO_WAIT_TERM)
                                     {
@@ -1404,9 +1404,9 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 48:    // 遥调执行
+                        case IEC101Frame.C_SE_NA_1:    // 遥调执行
                             {
-                                if (res.cot == 7)
+                                if (res.cot == IEC101Frame.Cot_Actcon)
                                 {
                                     if (res.pn)
                                     {
@@ -1423,9 +1423,9 @@ namespace DeviceMan.IEC101
                                 }
                             }
                             break;
-                        case 115:   // 写定值响应
+                        case IEC101Frame.ASDU_WriteSetting:   // 写定值响应
                             {
-                                if (res.cot == 7)
+                                if (res.cot == IEC101Frame.Cot_Actcon)
                                 {
                                     if (res.pn)
                                     {
@@ -1444,11 +1444,11 @@ namespace DeviceMan.IEC101
                             break;
                         // An ASDU 114 arriving in the monitoring direction is always treated as an
                         // error for the current request.
-                        case 114:
+                        case IEC101Frame.ASDU_ReadSetting:
                             req.ReqProg = ReqItem.Progress.ERROR;
                             break;
-                        case 103:   // 对时
-                            if (res.cot == 7)
+                        case IEC101Frame.C_CS_NA_1:   // 对时
+                            if (res.cot == IEC101Frame.Cot_Actcon)
                             {
                                 // A confirmation that comes after its task has timed out is
                                 // dropped, as no user task waits for it.
@@ -1460,15 +1460,15 @@ namespace DeviceMan.IEC101
                                 req.ReqProg = ReqItem.Progress.ERROR;
                             }
                             break;
-                        case 100:   // 总召唤
+                        case IEC101Frame.C_IC_NA_1:   // 总召唤
                             // Confirmation (7) only marks the interrogation as running. The 30 s
                             // interval is measured from the termination (10), which also makes the
                             // interrogation available again.
-                            if (res.cot == 7)
+                            if (res.cot == IEC101Frame.Cot_Actcon)
                             {
                                 _TaskStates[GENERAL_INVOKE].SubState = SUB_GI_WAIT_TERM_RES;
                             }
-                            if (res.cot == 10)
+                            if (res.cot == IEC101Frame.Cot_Actterm)
                             {
                                 _LastGITick = Environment.TickCount;
                                 _TaskStates[GENERAL_INVOKE].SubState = SUB_GI_IDLE;
@@ -1484,7 +1484,7 @@ namespace DeviceMan.IEC101
             if (ctx.SubState == SUB_LR_QUERY_WAIT_RES && res.isShortMsg)
             {
                 // 链路状态响应
-                if (res.fun == 11)
+                if (res.fun == IEC101Frame.ACK_Link_State)
                 {
                     // Function 11 (link status) moves on to the reset. Any other reply while
                     // waiting fails this request and leaves the state unchanged.
@@ -1499,7 +1499,7 @@ namespace DeviceMan.IEC101
             else if (ctx.SubState == SUB_LR_WAIT_RESET_RES && res.isShortMsg)
             {
                 // 确认
-                if (res.fun == 0)
+                if (res.fun == IEC101Frame.CFM_Positive)
                 {
                     // After the reset is confirmed, ACD decides whether class 1 data is fetched
                     // before normal polling starts.
