@@ -131,11 +131,11 @@ namespace DeviceMan.IEC101
             {
                 int offset = -1;
                 // 将缓冲区定位到起始字节
-                for (int _i = 0; _i < _RxCnt; _i++)
+                for (int i = 0; i < _RxCnt; i++)
                 {
-                    if ((_RxBuff[_i] == 0x10) || (_RxBuff[_i] == 0x68))
+                    if ((_RxBuff[i] == 0x10) || (_RxBuff[i] == 0x68))
                     {
-                        offset = _i;
+                        offset = i;
                         break;
                     }
                 }

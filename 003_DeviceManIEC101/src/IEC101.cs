@@ -289,19 +289,19 @@ namespace DeviceMan.IEC101
                         int addrOffset = (firstReg - pool.SoeRecMapAddr) * 2;
                         int byteCount = regCount * 2;
 
-                        int nRecord = 0;
+                        int nCopied = 0;
                         while ( byteCount > 0 )
                         {
-                            // nRecord counts bytes already produced, so addrOffset + nRecord is
+                            // nCopied counts bytes already produced, so addrOffset + nCopied is
                             // the current byte position in the mapped buffer. While that position
                             // is before the end of the head structure, the head is emitted. The
                             // head is always copied from its first byte, whatever addrOffset is.
-                            if ( addrOffset + nRecord < iSOEHead )
+                            if ( addrOffset + nCopied < iSOEHead )
                             {
                                 byte[] item_bytes = StructureMarshal.StructToBytes( pool.HisSOEHead );
                                 Buffer.BlockCopy( item_bytes, 0, dataBuf, readBufI, Math.Min( item_bytes.Length, byteCount ) );
                                 readBufI += Math.Min( item_bytes.Length, byteCount );
-                                nRecord += Math.Min( item_bytes.Length, byteCount );
+                                nCopied += Math.Min( item_bytes.Length, byteCount );
                                 byteCount -= Math.Min( item_bytes.Length, byteCount );
                             }
                             else
@@ -314,13 +314,13 @@ namespace DeviceMan.IEC101
                                     // Record index = (byte position minus head size) / record
                                     // size. Example: with a 16-byte head and 8-byte records, byte
                                     // position 40 reads record 3.
-                                    TSOE_dev soe = pool.GetDPAHisSOE( ( addrOffset - iSOEHead + nRecord ) / iSOE_dev );
+                                    TSOE_dev soe = pool.GetDPAHisSOE( ( addrOffset - iSOEHead + nCopied ) / iSOE_dev );
                                     if ( soe != null )
                                     {
                                         byte[] item_bytes = StructureMarshal.StructToBytes( soe );
                                         Buffer.BlockCopy( item_bytes, 0, dataBuf, readBufI, Math.Min( item_bytes.Length, byteCount ) );
                                         readBufI += Math.Min( item_bytes.Length, byteCount );
-                                        nRecord += Math.Min( item_bytes.Length, byteCount );
+                                        nCopied += Math.Min( item_bytes.Length, byteCount );
                                         byteCount -= Math.Min( item_bytes.Length, byteCount );
                                     }
                                     else
@@ -333,7 +333,7 @@ namespace DeviceMan.IEC101
                                         ByteArray.SetBytes( item_bytes, 0, 0xFF );
                                         Buffer.BlockCopy( item_bytes, 0, dataBuf, readBufI, Math.Min( item_bytes.Length, byteCount ) );
                                         readBufI += Math.Min( item_bytes.Length, byteCount );
-                                        nRecord += Math.Min( item_bytes.Length, byteCount );
+                                        nCopied += Math.Min( item_bytes.Length, byteCount );
                                         byteCount -= Math.Min( item_bytes.Length, byteCount );
                                     }
                                 }
@@ -357,28 +357,28 @@ namespace DeviceMan.IEC101
                         int addrOffset = (firstReg - pool.CtrlRecMapAddr) * 2;
                         int byteCount = regCount * 2;
 
-                        int nRecord = 0;
+                        int nCopied = 0;
                         while ( byteCount > 0 )
                         {
-                            if ( addrOffset + nRecord < iCtrlRecHead )
+                            if ( addrOffset + nCopied < iCtrlRecHead )
                             {
                                 byte[] item_bytes = StructureMarshal.StructToBytes( pool.HisCtrlRecHead );
                                 Buffer.BlockCopy( item_bytes, 0, dataBuf, readBufI, Math.Min( item_bytes.Length, byteCount ) );
                                 readBufI += Math.Min( item_bytes.Length, byteCount );
-                                nRecord += Math.Min( item_bytes.Length, byteCount );
+                                nCopied += Math.Min( item_bytes.Length, byteCount );
                                 byteCount -= Math.Min( item_bytes.Length, byteCount );
                             }
                             else
                             {
                                 for ( int i = 0; i < ( byteCount + iCtrlRec_dev - 1 ) / iCtrlRec_dev && byteCount > 0; i++ )
                                 {
-                                    TCtrlRec_dev record = pool.GetDPAHisCtrlRec( ( addrOffset - iCtrlRecHead + nRecord ) / iCtrlRec_dev );
+                                    TCtrlRec_dev record = pool.GetDPAHisCtrlRec( ( addrOffset - iCtrlRecHead + nCopied ) / iCtrlRec_dev );
                                     if ( record != null )
                                     {
                                         byte[] item_bytes = StructureMarshal.StructToBytes( record );
                                         Buffer.BlockCopy( item_bytes, 0, dataBuf, readBufI, Math.Min( item_bytes.Length, byteCount ) );
                                         readBufI += Math.Min( item_bytes.Length, byteCount );
-                                        nRecord += Math.Min( item_bytes.Length, byteCount );
+                                        nCopied += Math.Min( item_bytes.Length, byteCount );
                                         byteCount -= Math.Min( item_bytes.Length, byteCount );
                                     }
                                     else
@@ -388,7 +388,7 @@ namespace DeviceMan.IEC101
                                         ByteArray.SetBytes( item_bytes, 0, 0xFF );
                                         Buffer.BlockCopy( item_bytes, 0, dataBuf, readBufI, Math.Min( item_bytes.Length, byteCount ) );
                                         readBufI += Math.Min( item_bytes.Length, byteCount );
-                                        nRecord += Math.Min( item_bytes.Length, byteCount );
+                                        nCopied += Math.Min( item_bytes.Length, byteCount );
                                         byteCount -= Math.Min( item_bytes.Length, byteCount );
                                     }
                                 }
@@ -649,10 +649,10 @@ namespace DeviceMan.IEC101
                     int addrOffset = (firstReg - pool.SoeRecMapAddr) * 2;
                     int byteCount = regCount * 2;
 
-                    int nRecord = 0;
+                    int nCopied = 0;
                     while ( byteCount > 0 )
                     {
-                        if ( addrOffset + nRecord < iSOEHead )
+                        if ( addrOffset + nCopied < iSOEHead )
                         {
                             // A head is only taken whole. Fewer remaining bytes than the head size
                             // end the write, and the method still returns 0.
@@ -693,22 +693,22 @@ namespace DeviceMan.IEC101
                             // already stored.
                             if ( byteCount >= iSOE_dev )
                             {
-                                TSOE_dev point = StructureMarshal.BytesToStruct( dataBuf, readBufI, typeof( TSOE_dev ) ) as TSOE_dev;
+                                TSOE_dev rec = StructureMarshal.BytesToStruct( dataBuf, readBufI, typeof( TSOE_dev ) ) as TSOE_dev;
                                 // Records with point or state 0xFF are treated as empty and not
                                 // added. They still use up a record's worth of input bytes.
-                                if ( point != null && point.Point != 0xFF && point.State != 0xFF )
+                                if ( rec != null && rec.Point != 0xFF && rec.State != 0xFF )
                                 {
                                     TSOE soe = new TSOE();
                                     // Each stored event gets a new Guid, so writing the same bytes
                                     // twice adds two events.
                                     soe.Id = Guid.NewGuid();
-                                    soe.Point = point.Point;
-                                    soe.State = point.State;
+                                    soe.Point = rec.Point;
+                                    soe.State = rec.State;
                                     try
                                     {
                                         // MSec holds seconds and milliseconds together. Example:
                                         // 12345 becomes 12 s and 345 ms.
-                                        soe.Time = new DateTime( point.Year, point.Mon, point.Day, point.Hour, point.Min, point.MSec / 1000, point.MSec % 1000 );
+                                        soe.Time = new DateTime( rec.Year, rec.Mon, rec.Day, rec.Hour, rec.Min, rec.MSec / 1000, rec.MSec % 1000 );
                                     }
                                     catch
                                     {
@@ -743,10 +743,10 @@ namespace DeviceMan.IEC101
                     int addrOffset = (firstReg - pool.CtrlRecMapAddr) * 2;
                     int byteCount = regCount * 2;
 
-                    int nRecord = 0;
+                    int nCopied = 0;
                     while ( byteCount > 0 )
                     {
-                        if ( addrOffset + nRecord < iCtrlRecHead )
+                        if ( addrOffset + nCopied < iCtrlRecHead )
                         {
                             if ( byteCount >= iCtrlRecHead )
                             {

@@ -684,10 +684,10 @@ namespace DeviceMan.IEC101
 
                     // The values come from the pool's SV_VALUE copy. A nonzero return aborts the
                     // request before anything is sent, and the FCB is not toggled.
-                    int fetchedCount = SysDataHelper.ReadSysData(_Pool, CObject.ValueState.SV_VALUE, param.FirstReg, f.infoData, len, f.infoCount);
+                    int ret = SysDataHelper.ReadSysData(_Pool, CObject.ValueState.SV_VALUE, param.FirstReg, f.infoData, len, f.infoCount);
                     len += f.infoCount * 2;
 
-                    if (fetchedCount != 0)
+                    if (ret != 0)
                     {
                         req.ReqProg = ReqItem.Progress.ERROR;
                         return;
@@ -1357,8 +1357,8 @@ namespace DeviceMan.IEC101
                                             // nonzero return marks the request failed, but the
                                             // read still moves on to SUB_RS_DONE, so the task goes
                                             // on to its next item.
-                                            int fetchedCount = SysDataHelper.WriteSysData(_Pool, CObject.ValueState.DEV_VALUE, fI, res.infoData, len, infoCount);
-                                            if (fetchedCount != 0)
+                                            int ret = SysDataHelper.WriteSysData(_Pool, CObject.ValueState.DEV_VALUE, fI, res.infoData, len, infoCount);
+                                            if (ret != 0)
                                             {
                                                 req.ReqProg = ReqItem.Progress.ERROR;
                                             }
