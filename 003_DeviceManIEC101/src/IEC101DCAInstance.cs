@@ -2295,8 +2295,7 @@ namespace DeviceMan.IEC101
 
         /// <summary>
         /// The values are distinct bits so that OnCreateReq can test them with a mask. PollReadDI
-        /// is carried out as a general interrogation (PollGI), and PollReadAI is not used in the
-        /// code shown.
+        /// is carried out as a general interrogation (PollGI), and PollReadAI is not used.
         /// </summary>
         private enum ScanStep : uint
         {
