@@ -1175,9 +1175,9 @@ namespace DeviceMan.IEC101
                                             break;
                                         }
 
-                                        int ai = fI - _Pool.IEC101CounterInfoAddr;
+                                        int ci = fI - _Pool.IEC101CounterInfoAddr;
 
-                                        if (ai < 0 || ai >= _Pool.CounterData.Count)
+                                        if (ci < 0 || ci >= _Pool.CounterData.Count)
                                         {
                                             // 说明返回的是无效电度
                                             len +=5;
@@ -1191,7 +1191,7 @@ namespace DeviceMan.IEC101
                                         long xV = res.infoData[len] + res.infoData[len + 1] * 256
                                             + res.infoData[len + 2] * 65536 + res.infoData[len + 3] * 65536 * 256;
 
-                                        _Pool.SetCounterValue(ai, xV);
+                                        _Pool.SetCounterValue(ci, xV);
 
                                         len += 5;
 
@@ -1211,9 +1211,9 @@ namespace DeviceMan.IEC101
 
                                         len += _InfoAddrLen;
 
-                                        int ai = fI - _Pool.IEC101CounterInfoAddr;
+                                        int ci = fI - _Pool.IEC101CounterInfoAddr;
 
-                                        if (ai < 0 || ai >= _Pool.CounterData.Count)
+                                        if (ci < 0 || ci >= _Pool.CounterData.Count)
                                         {
                                             // 说明返回的是无效电度
                                             len +=5;
@@ -1223,7 +1223,7 @@ namespace DeviceMan.IEC101
                                         long xV = res.infoData[len] + res.infoData[len + 1] * 256
                                             + res.infoData[len + 2] * 65536 + res.infoData[len + 3] * 65536 * 256;
 
-                                        _Pool.SetCounterValue(ai, xV);
+                                        _Pool.SetCounterValue(ci, xV);
 
                                         len += 5;
                                     }
