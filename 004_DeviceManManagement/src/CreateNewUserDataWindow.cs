@@ -48,7 +48,7 @@ namespace DeviceMan.Management
             // The Language key in DeviceMan.ini must parse as an integer or the constructor
             // throws. A value of 0 selects the CN loading image; any other value selects the
             // default one.
-            int d = int.Parse(LanguageConfigIni.IniReadValue("Base", "Language").Trim().ToString());
+            int d = int.Parse(LanguageConfigIni.IniReadValue("Base", "Language").Trim());
             if (d == 0)
             {
                 pictureBox1.Image = null;
