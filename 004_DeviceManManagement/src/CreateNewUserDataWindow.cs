@@ -181,8 +181,7 @@ namespace DeviceMan.Management
                         // members is listed once.
                         foreach (ListItem listitem in objDatType)
                         {
-                            ListItem a = listitem;
-                            if (a.ID_Owner == objItem.ID_Owner)
+                            if (listitem.ID_Owner == objItem.ID_Owner)
                             {
                                 isSign = true;
                                 break;
@@ -222,8 +221,7 @@ namespace DeviceMan.Management
                         bool isSign = false;
                         foreach (ListItem listitem in objDatType)
                         {
-                            ListItem a = listitem;
-                            if (a.ID_Owner == objItem.ID_Owner)
+                            if (listitem.ID_Owner == objItem.ID_Owner)
                             {
                                 isSign = true;
                                 break;
@@ -1520,9 +1518,8 @@ namespace DeviceMan.Management
                 string sql = "select * from DataType where Id=@p0";
                 SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                 sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", id);
-                DataSet ddd = new DataSet();
-                sqlCommand.Fill(ddd);
-                ds = ddd;
+                ds = new DataSet();
+                sqlCommand.Fill(ds);
                 conn.Close();
             }
             try
@@ -1618,9 +1615,8 @@ namespace DeviceMan.Management
                     string sql = "select * from ArrayItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -1671,9 +1667,8 @@ namespace DeviceMan.Management
                     string sql = "select * from EnumItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -1724,9 +1719,8 @@ namespace DeviceMan.Management
                     string sql = "select * from SmartBitItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -1777,9 +1771,8 @@ namespace DeviceMan.Management
                     string sql = "select * from StructItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -2405,9 +2398,7 @@ namespace DeviceMan.Management
                         { }
                         else
                         {
-                            DataRow itemdatatyped = dtDataTypeImt.NewRow();
-                            itemdatatyped = dt.Rows[0];
-                            dtDataTypeImt.Rows.Add(itemdatatyped.ItemArray);
+                            dtDataTypeImt.Rows.Add(dt.Rows[0].ItemArray);
 
                             if (dt.Rows[0]["CurrentType"].ToString() == "0")
                             {
@@ -2426,9 +2417,7 @@ namespace DeviceMan.Management
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtArrayItemImt.NewRow();
-                                            itemmber = dt2.Rows[i];
-                                            dtArrayItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtArrayItemImt.Rows.Add(dt2.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2459,9 +2448,7 @@ namespace DeviceMan.Management
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtEnumItemImt.NewRow();
-                                            itemmber = dt2.Rows[i];
-                                            dtEnumItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtEnumItemImt.Rows.Add(dt2.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2491,9 +2478,7 @@ namespace DeviceMan.Management
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtSmartBitItemImt.NewRow();
-                                            itemmber = dt2.Rows[i];
-                                            dtSmartBitItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtSmartBitItemImt.Rows.Add(dt2.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2522,9 +2507,7 @@ namespace DeviceMan.Management
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtDataItemImt.NewRow();
-                                            itemmber = dt3.Rows[i];
-                                            dtDataItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtDataItemImt.Rows.Add(dt3.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2551,9 +2534,7 @@ namespace DeviceMan.Management
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtStructItemImt.NewRow();
-                                            itemmber = dt4.Rows[i];
-                                            dtStructItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtStructItemImt.Rows.Add(dt4.Rows[i].ItemArray);
                                         }
 
                                     }
