@@ -48,8 +48,8 @@ namespace DeviceMan.Management
             // The Language key in DeviceMan.ini must parse as an integer or the constructor
             // throws. A value of 0 selects the CN loading image; any other value selects the
             // default one.
-            int d = int.Parse(LanguageConfigIni.IniReadValue("Base", "Language").Trim());
-            if (d == 0)
+            int language = int.Parse(LanguageConfigIni.IniReadValue("Base", "Language").Trim());
+            if (language == 0)
             {
                 pictureBox1.Image = null;
                 this.pictureBox1.Image = global::DeviceMan.Management.Properties.Resources.MainLoadingCN2;
@@ -2390,9 +2390,9 @@ namespace DeviceMan.Management
                     if (dtDataTypeImt.Rows.Count > 0)
                     {
                         DataView itemdatatype = dtDataTypeImt.DefaultView;
-                        string ppid = dt.Rows[0]["Id"].ToString();
-                        string ppname = dt.Rows[0]["Name"].ToString().Replace("'", "''");
-                        itemdatatype.RowFilter = "Id='" + ppid + "' and Name='" + ppname + "'";
+                        string typeId = dt.Rows[0]["Id"].ToString();
+                        string typeName = dt.Rows[0]["Name"].ToString().Replace("'", "''");
+                        itemdatatype.RowFilter = "Id='" + typeId + "' and Name='" + typeName + "'";
                         DataTable dtitemdatatype = itemdatatype.ToTable();
                         if (dtitemdatatype.Rows.Count > 0)
                         { }
@@ -2409,9 +2409,9 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtArrayItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner2 = dt2.Rows[i]["ItemType"].ToString();
-                                        data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner1 + "' and ItemType='" + ppowner2 + "'";
+                                        string owner = dt2.Rows[i]["Owner"].ToString();
+                                        string itemType = dt2.Rows[i]["ItemType"].ToString();
+                                        data.RowFilter = "Id='" + uid + "' and Owner='" + owner + "' and ItemType='" + itemType + "'";
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
                                         { }
@@ -2439,9 +2439,9 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtEnumItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
-                                        string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["Name"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and Name='" + ppowner1 + "'";
+                                        string owner = dt2.Rows[i]["Owner"].ToString();
+                                        string name = dt2.Rows[i]["Name"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and Owner='" + owner + "' and Name='" + name + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
@@ -2468,10 +2468,10 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtSmartBitItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
-                                        string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["FalseName"].ToString().Replace("'", "''");
-                                        string ppowner2 = dt2.Rows[i]["TrueName"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and FalseName='" + ppowner1 + "' and TrueName='" + ppowner2 + "'";
+                                        string owner = dt2.Rows[i]["Owner"].ToString();
+                                        string falseName = dt2.Rows[i]["FalseName"].ToString().Replace("'", "''");
+                                        string trueName = dt2.Rows[i]["TrueName"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and Owner='" + owner + "' and FalseName='" + falseName + "' and TrueName='" + trueName + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
@@ -2498,9 +2498,9 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtDataItemImt.DefaultView;
                                         string uid = dt3.Rows[i]["Id"].ToString();
-                                        string ppowner1 = dt3.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt3.Rows[i]["Name"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "'";
+                                        string itemType = dt3.Rows[i]["ItemType"].ToString();
+                                        string name = dt3.Rows[i]["Name"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + itemType + "' and Name='" + name + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
@@ -2524,10 +2524,10 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtStructItemImt.DefaultView;
                                         string uid = dt4.Rows[i]["Id"].ToString();
-                                        string ppowner = dt4.Rows[i]["Owner"].ToString(); 
-                                        string ppowner1 = dt4.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt4.Rows[i]["Name"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "' and Owner='" + ppowner + "'";
+                                        string owner = dt4.Rows[i]["Owner"].ToString(); 
+                                        string itemType = dt4.Rows[i]["ItemType"].ToString();
+                                        string name = dt4.Rows[i]["Name"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + itemType + "' and Name='" + name + "' and Owner='" + owner + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
@@ -2761,12 +2761,12 @@ namespace DeviceMan.Management
             {
                 for (int i = 0; i < dt3.Rows.Count; i++)
                 {
-                    string ppowner2 = dt3.Rows[i]["ItemType"].ToString();
+                    string itemType = dt3.Rows[i]["ItemType"].ToString();
                     ListItem objItem = new ListItem();
                     objItem.TBName = "DataType";
-                    objItem.ID_Owner = ppowner2;
+                    objItem.ID_Owner = itemType;
                     objDatType.Add(objItem);                   
-                    SelectStructById(ppowner2);  
+                    SelectStructById(itemType);  
                 }
                 foreach (ListItem objItemdw in objDatType)
                 {
@@ -3265,14 +3265,14 @@ namespace DeviceMan.Management
 
         private void checkBox1_CheckedChanged(object sender, EventArgs e)
         {
-            int rows1 = dataGridView2.Rows.Count;
+            int rowCount = dataGridView2.Rows.Count;
             if (checkBox1.Checked)
             {
                 // With one row or none, visibility is left unchanged. Unchecking hides every row
                 // that export did not mark green.
-                if (rows1 > 1)
+                if (rowCount > 1)
                 {
-                    for (int i = 0; i < rows1; i++)
+                    for (int i = 0; i < rowCount; i++)
                     {
                         dataGridView2.Rows[i].Visible = true;
                     }
@@ -3280,14 +3280,14 @@ namespace DeviceMan.Management
             }
             else
             {
-                if (rows1 > 1)
+                if (rowCount > 1)
                 {
                     dataGridView2.CurrentCell = null;
                     // As in export, a green row becomes the current row (the binding position,
                     // which cannot be hidden) before the others are hidden.
                     foreach (DataGridViewRow row in dataGridView2.Rows)
                         if (row.DefaultCellStyle.BackColor == Color.LightGreen) dataGridView2.CurrentCell = row.Cells[1];
-                    for (int i = 0; i < rows1; i++)
+                    for (int i = 0; i < rowCount; i++)
                     {
                         if (dataGridView2.Rows[i].DefaultCellStyle.BackColor != Color.LightGreen)
                         {
