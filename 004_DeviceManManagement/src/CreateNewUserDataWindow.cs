@@ -2946,9 +2946,9 @@ namespace DeviceMan.Management
 
         private void CreateNewUserDataWindow_KeyUp(object sender, KeyEventArgs e)
         {
-            // 114 is F3: it moves to the next match after searchNum, one row per press. Changing
+            // F3 moves to the next match after searchNum, one row per press. Changing
             // the keyword starts from the top again.
-            if (e.KeyValue == 114)
+            if (e.KeyValue == (int)Keys.F3)
             {
                 string strSearch = textBox2.Text;
                 if (strSearch.Trim() != "")
@@ -2969,8 +2969,8 @@ namespace DeviceMan.Management
 
         private void textBox2_KeyUp(object sender, KeyEventArgs e)
         {
-            // 13 is Enter and does the same count-all search as the Search button.
-            if (e.KeyValue == 13)
+            // Enter does the same count-all search as the Search button.
+            if (e.KeyValue == (int)Keys.Enter)
             {
                 stepNum = 0;
                 searchNum = 0;
