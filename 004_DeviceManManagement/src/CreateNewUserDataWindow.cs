@@ -1157,7 +1157,6 @@ namespace DeviceMan.Management
                     val = "CFloat";
                     break;
                 default:
-                    val = val;
                     break;
             }
             return val;
