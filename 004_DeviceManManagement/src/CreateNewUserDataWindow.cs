@@ -125,8 +125,8 @@ namespace DeviceMan.Management
         public  void GetStruct_ArrayById(string id)
         {
             string connectionString = "";
-            // Picks the database by Import_Export. See the note at the top of the class for what
-            // 0, 1 and 2 mean.
+            // Picks the database by Import_Export: 0 is the template in textBox1, 1 the exported
+            // copy under DBManagement, and 2 the device's working Device.db3.tmp.
             if (Import_Export == 0)
             {
                 connectionString = "" +
@@ -3234,7 +3234,7 @@ namespace DeviceMan.Management
 
         private void dataGridView2_RowPrePaint(object sender, DataGridViewRowPrePaintEventArgs e)
         {
-            // Not wired in the designer shown; the same read-only rule is applied from
+            // Not wired in the designer; the same read-only rule is applied from
             // CellFormatting.
             string ctypenum = dataGridView2["TypeKind1", e.RowIndex].Value.ToString();
             if (ctypenum.Trim() != "0" && ctypenum.Trim() != "1" && ctypenum.Trim() != "3" && ctypenum.Trim() != "4" && ctypenum.Trim() != "9" && ctypenum.Trim() != "10" && ctypenum.Trim() != "13")
