@@ -48,8 +48,8 @@ namespace DeviceMan.Management
             // The Language key in DeviceMan.ini must parse as an integer or the constructor
             // throws. A value of 0 selects the CN loading image; any other value selects the
             // default one.
-            int d = int.Parse(LanguageConfigIni.IniReadValue("Base", "Language").Trim().ToString());
-            if (d == 0)
+            int language = int.Parse(LanguageConfigIni.IniReadValue("Base", "Language").Trim());
+            if (language == 0)
             {
                 pictureBox1.Image = null;
                 this.pictureBox1.Image = global::DeviceMan.Management.Properties.Resources.MainLoadingCN2;
@@ -125,8 +125,8 @@ namespace DeviceMan.Management
         public  void GetStruct_ArrayById(string id)
         {
             string connectionString = "";
-            // Picks the database by Import_Export. See the note at the top of the class for what
-            // 0, 1 and 2 mean.
+            // Picks the database by Import_Export: 0 is the template in textBox1, 1 the exported
+            // copy under DBManagement, and 2 the device's working Device.db3.tmp.
             if (Import_Export == 0)
             {
                 connectionString = "" +
@@ -181,8 +181,7 @@ namespace DeviceMan.Management
                         // members is listed once.
                         foreach (ListItem listitem in objDatType)
                         {
-                            ListItem a = listitem;
-                            if (a.ID_Owner == objItem.ID_Owner)
+                            if (listitem.ID_Owner == objItem.ID_Owner)
                             {
                                 isSign = true;
                                 break;
@@ -222,8 +221,7 @@ namespace DeviceMan.Management
                         bool isSign = false;
                         foreach (ListItem listitem in objDatType)
                         {
-                            ListItem a = listitem;
-                            if (a.ID_Owner == objItem.ID_Owner)
+                            if (listitem.ID_Owner == objItem.ID_Owner)
                             {
                                 isSign = true;
                                 break;
@@ -1159,7 +1157,6 @@ namespace DeviceMan.Management
                     val = "CFloat";
                     break;
                 default:
-                    val = val;
                     break;
             }
             return val;
@@ -1520,9 +1517,8 @@ namespace DeviceMan.Management
                 string sql = "select * from DataType where Id=@p0";
                 SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                 sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", id);
-                DataSet ddd = new DataSet();
-                sqlCommand.Fill(ddd);
-                ds = ddd;
+                ds = new DataSet();
+                sqlCommand.Fill(ds);
                 conn.Close();
             }
             try
@@ -1618,9 +1614,8 @@ namespace DeviceMan.Management
                     string sql = "select * from ArrayItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -1671,9 +1666,8 @@ namespace DeviceMan.Management
                     string sql = "select * from EnumItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -1724,9 +1718,8 @@ namespace DeviceMan.Management
                     string sql = "select * from SmartBitItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -1777,9 +1770,8 @@ namespace DeviceMan.Management
                     string sql = "select * from StructItem where owner=@p0";
                     SQLiteDataAdapter sqlCommand = new SQLiteDataAdapter(sql, conn);
                     sqlCommand.SelectCommand.Parameters.AddWithValue("@p0", owner);
-                    DataSet ddd = new DataSet();
-                    sqlCommand.Fill(ddd);
-                    ds = ddd;
+                    ds = new DataSet();
+                    sqlCommand.Fill(ds);
                     conn.Close();
                 }
                 try
@@ -2397,17 +2389,15 @@ namespace DeviceMan.Management
                     if (dtDataTypeImt.Rows.Count > 0)
                     {
                         DataView itemdatatype = dtDataTypeImt.DefaultView;
-                        string ppid = dt.Rows[0]["Id"].ToString();
-                        string ppname = dt.Rows[0]["Name"].ToString().Replace("'", "''");
-                        itemdatatype.RowFilter = "Id='" + ppid + "' and Name='" + ppname + "'";
+                        string typeId = dt.Rows[0]["Id"].ToString();
+                        string typeName = dt.Rows[0]["Name"].ToString().Replace("'", "''");
+                        itemdatatype.RowFilter = "Id='" + typeId + "' and Name='" + typeName + "'";
                         DataTable dtitemdatatype = itemdatatype.ToTable();
                         if (dtitemdatatype.Rows.Count > 0)
                         { }
                         else
                         {
-                            DataRow itemdatatyped = dtDataTypeImt.NewRow();
-                            itemdatatyped = dt.Rows[0];
-                            dtDataTypeImt.Rows.Add(itemdatatyped.ItemArray);
+                            dtDataTypeImt.Rows.Add(dt.Rows[0].ItemArray);
 
                             if (dt.Rows[0]["CurrentType"].ToString() == "0")
                             {
@@ -2418,17 +2408,15 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtArrayItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner2 = dt2.Rows[i]["ItemType"].ToString();
-                                        data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner1 + "' and ItemType='" + ppowner2 + "'";
+                                        string owner = dt2.Rows[i]["Owner"].ToString();
+                                        string itemType = dt2.Rows[i]["ItemType"].ToString();
+                                        data.RowFilter = "Id='" + uid + "' and Owner='" + owner + "' and ItemType='" + itemType + "'";
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtArrayItemImt.NewRow();
-                                            itemmber = dt2.Rows[i];
-                                            dtArrayItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtArrayItemImt.Rows.Add(dt2.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2450,18 +2438,16 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtEnumItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
-                                        string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["Name"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and Name='" + ppowner1 + "'";
+                                        string owner = dt2.Rows[i]["Owner"].ToString();
+                                        string name = dt2.Rows[i]["Name"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and Owner='" + owner + "' and Name='" + name + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtEnumItemImt.NewRow();
-                                            itemmber = dt2.Rows[i];
-                                            dtEnumItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtEnumItemImt.Rows.Add(dt2.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2481,19 +2467,17 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtSmartBitItemImt.DefaultView;
                                         string uid = dt2.Rows[i]["Id"].ToString();
-                                        string ppowner = dt2.Rows[i]["Owner"].ToString();
-                                        string ppowner1 = dt2.Rows[i]["FalseName"].ToString().Replace("'", "''");
-                                        string ppowner2 = dt2.Rows[i]["TrueName"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and Owner='" + ppowner + "' and FalseName='" + ppowner1 + "' and TrueName='" + ppowner2 + "'";
+                                        string owner = dt2.Rows[i]["Owner"].ToString();
+                                        string falseName = dt2.Rows[i]["FalseName"].ToString().Replace("'", "''");
+                                        string trueName = dt2.Rows[i]["TrueName"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and Owner='" + owner + "' and FalseName='" + falseName + "' and TrueName='" + trueName + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtSmartBitItemImt.NewRow();
-                                            itemmber = dt2.Rows[i];
-                                            dtSmartBitItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtSmartBitItemImt.Rows.Add(dt2.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2513,18 +2497,16 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtDataItemImt.DefaultView;
                                         string uid = dt3.Rows[i]["Id"].ToString();
-                                        string ppowner1 = dt3.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt3.Rows[i]["Name"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "'";
+                                        string itemType = dt3.Rows[i]["ItemType"].ToString();
+                                        string name = dt3.Rows[i]["Name"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + itemType + "' and Name='" + name + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtDataItemImt.NewRow();
-                                            itemmber = dt3.Rows[i];
-                                            dtDataItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtDataItemImt.Rows.Add(dt3.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2541,19 +2523,17 @@ namespace DeviceMan.Management
                                     {
                                         DataView data = dtStructItemImt.DefaultView;
                                         string uid = dt4.Rows[i]["Id"].ToString();
-                                        string ppowner = dt4.Rows[i]["Owner"].ToString(); 
-                                        string ppowner1 = dt4.Rows[i]["ItemType"].ToString();
-                                        string ppowner2 = dt4.Rows[i]["Name"].ToString().Replace("'", "''");
-                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + ppowner1 + "' and Name='" + ppowner2 + "' and Owner='" + ppowner + "'";
+                                        string owner = dt4.Rows[i]["Owner"].ToString(); 
+                                        string itemType = dt4.Rows[i]["ItemType"].ToString();
+                                        string name = dt4.Rows[i]["Name"].ToString().Replace("'", "''");
+                                        data.RowFilter = "Id='" + uid + "' and ItemType='" + itemType + "' and Name='" + name + "' and Owner='" + owner + "'";
 
                                         DataTable dtdata = data.ToTable();
                                         if (dtdata.Rows.Count > 0)
                                         { }
                                         else
                                         {
-                                            DataRow itemmber = dtStructItemImt.NewRow();
-                                            itemmber = dt4.Rows[i];
-                                            dtStructItemImt.Rows.Add(itemmber.ItemArray);
+                                            dtStructItemImt.Rows.Add(dt4.Rows[i].ItemArray);
                                         }
 
                                     }
@@ -2780,12 +2760,12 @@ namespace DeviceMan.Management
             {
                 for (int i = 0; i < dt3.Rows.Count; i++)
                 {
-                    string ppowner2 = dt3.Rows[i]["ItemType"].ToString();
+                    string itemType = dt3.Rows[i]["ItemType"].ToString();
                     ListItem objItem = new ListItem();
                     objItem.TBName = "DataType";
-                    objItem.ID_Owner = ppowner2;
+                    objItem.ID_Owner = itemType;
                     objDatType.Add(objItem);                   
-                    SelectStructById(ppowner2);  
+                    SelectStructById(itemType);  
                 }
                 foreach (ListItem objItemdw in objDatType)
                 {
@@ -2965,9 +2945,9 @@ namespace DeviceMan.Management
 
         private void CreateNewUserDataWindow_KeyUp(object sender, KeyEventArgs e)
         {
-            // 114 is F3: it moves to the next match after searchNum, one row per press. Changing
+            // F3 moves to the next match after searchNum, one row per press. Changing
             // the keyword starts from the top again.
-            if (e.KeyValue == 114)
+            if (e.KeyValue == (int)Keys.F3)
             {
                 string strSearch = textBox2.Text;
                 if (strSearch.Trim() != "")
@@ -2988,8 +2968,8 @@ namespace DeviceMan.Management
 
         private void textBox2_KeyUp(object sender, KeyEventArgs e)
         {
-            // 13 is Enter and does the same count-all search as the Search button.
-            if (e.KeyValue == 13)
+            // Enter does the same count-all search as the Search button.
+            if (e.KeyValue == (int)Keys.Enter)
             {
                 stepNum = 0;
                 searchNum = 0;
@@ -3254,7 +3234,7 @@ namespace DeviceMan.Management
 
         private void dataGridView2_RowPrePaint(object sender, DataGridViewRowPrePaintEventArgs e)
         {
-            // Not wired in the designer shown; the same read-only rule is applied from
+            // Not wired in the designer; the same read-only rule is applied from
             // CellFormatting.
             string ctypenum = dataGridView2["TypeKind1", e.RowIndex].Value.ToString();
             if (ctypenum.Trim() != "0" && ctypenum.Trim() != "1" && ctypenum.Trim() != "3" && ctypenum.Trim() != "4" && ctypenum.Trim() != "9" && ctypenum.Trim() != "10" && ctypenum.Trim() != "13")
@@ -3284,14 +3264,14 @@ namespace DeviceMan.Management
 
         private void checkBox1_CheckedChanged(object sender, EventArgs e)
         {
-            int rows1 = dataGridView2.Rows.Count;
+            int rowCount = dataGridView2.Rows.Count;
             if (checkBox1.Checked)
             {
                 // With one row or none, visibility is left unchanged. Unchecking hides every row
                 // that export did not mark green.
-                if (rows1 > 1)
+                if (rowCount > 1)
                 {
-                    for (int i = 0; i < rows1; i++)
+                    for (int i = 0; i < rowCount; i++)
                     {
                         dataGridView2.Rows[i].Visible = true;
                     }
@@ -3299,14 +3279,14 @@ namespace DeviceMan.Management
             }
             else
             {
-                if (rows1 > 1)
+                if (rowCount > 1)
                 {
                     dataGridView2.CurrentCell = null;
                     // As in export, a green row becomes the current row (the binding position,
                     // which cannot be hidden) before the others are hidden.
                     foreach (DataGridViewRow row in dataGridView2.Rows)
                         if (row.DefaultCellStyle.BackColor == Color.LightGreen) dataGridView2.CurrentCell = row.Cells[1];
-                    for (int i = 0; i < rows1; i++)
+                    for (int i = 0; i < rowCount; i++)
                     {
                         if (dataGridView2.Rows[i].DefaultCellStyle.BackColor != Color.LightGreen)
                         {
