@@ -76,10 +76,10 @@ namespace DeviceMan.Management
             this.treeView1.Nodes.Clear();
             this.treeView1.SelectedNode = null;
             TreeNode treeNode = new TreeNode();
-            treeNode.Text = ApplicationContext.DefaultDeviceDir;
+            treeNode.Text = "Devices";
             // The root text "Devices" matches the folder name, which keeps FullPath of every node
             // valid relative to the program folder.
-            GetFileInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + ApplicationContext.DefaultDeviceDir, treeNode);
+            GetFileInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Devices", treeNode);
             this.treeView1.Nodes.Add(treeNode);
             this.treeView1.Nodes[0].Expand();
         }

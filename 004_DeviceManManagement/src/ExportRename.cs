@@ -43,7 +43,7 @@ namespace DeviceMan.Management
             string name = textBox1.Text.Trim();
             if (name == "") return;
             if (!name.Equals("Device", StringComparison.OrdinalIgnoreCase))
-                File.Copy(_Folder + ApplicationContext.DefaultDeviceFile, _Folder + name + ".db3", true);
+                File.Copy(_Folder + "Device.db3", _Folder + name + ".db3", true);
             dbName = name;
             DialogResult = DialogResult.OK;
         }
