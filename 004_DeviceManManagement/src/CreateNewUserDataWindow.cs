@@ -42,7 +42,7 @@ namespace DeviceMan.Management
             Control.CheckForIllegalCrossThreadCalls = false;
             dataGridView1.AutoGenerateColumns = false;
             dataGridView2.AutoGenerateColumns = false;
-            EnabledButttonFasle(); //控件置首
+            EnableButtonsAndDisableSorting(); //控件置首
             _CurrentCtx = ApplicationContext.ActiveDevice;
             new SelectLanguage11().SetLanguage(this, "CreateNewUserDataWindow", "Form", "", "");
             // The Language key in DeviceMan.ini must parse as an integer or the constructor
@@ -2222,7 +2222,7 @@ namespace DeviceMan.Management
         /// <summary>
         /// 设置按钮状态并禁止列排序
         /// </summary>
-        private void EnabledButttonFasle()
+        private void EnableButtonsAndDisableSorting()
         {
             button1.Enabled = true;
             button3.Enabled = true;
