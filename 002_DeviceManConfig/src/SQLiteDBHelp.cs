@@ -169,10 +169,8 @@ namespace DeviceMan.Config
                     try
                     {
                         string sql;
-                        // The positional VALUES list must match DataType's column count and order
-                        // exactly. Once Flag is added, this statement has one value too few and
-                        // fails.
-                        sql = string.Format("INSERT INTO DataType VALUES ('{0}','{1}','{2}',{3},{4},{5},{6},{7})", Guid.NewGuid().ToString(), "Float", "14", 8, 32768, 32, 8, 8);
+                        // The columns are named, so the insert works with and without Flag.
+                        sql = string.Format("INSERT INTO DataType (Id, Name, CurrentType, EnumIntegerWidth, HexSize, VStringSize, BitStringWidth, SmartBitWidth) VALUES ('{0}','{1}','{2}',{3},{4},{5},{6},{7})", Guid.NewGuid().ToString(), "Float", "14", 8, 32768, 32, 8, 8);
                         cmd.CommandText = sql;
                         cmd.ExecuteNonQuery();
                         trans.Commit();

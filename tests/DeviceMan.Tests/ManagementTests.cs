@@ -499,7 +499,8 @@ INSERT INTO ArrayItem (Id,ItemType,DataOrder,Owner) VALUES ('y1','{Int16}',0,'{a
             Ui.Run(() =>
             {
                 string tpl = Path.Combine(Work, "Tpl.db3");
-                MakeDb(tpl, TemplateRows);
+                // As export leaves it: the Flag columns but no Float row.
+                MakeDb(tpl, TemplateRows + "DELETE FROM DataType WHERE Name='Float';");
                 using (var main = OpenDevA())
                 using (var w = UserData())
                 {
