@@ -655,7 +655,11 @@ INSERT INTO ArrayItem (Id,ItemType,DataOrder,Owner) VALUES ('y1','{Int16}',0,'{a
                 {
                     if (NextFile != null && f.GetType().Name == "DialogForm")
                     {
-                        object dialog = F<object>(f, "owner");
+                        object dialog = F<object>(f, "owner"), view = F<object>(dialog, "mwfFileView");
+                        // Mono's dialog opens in the folder it last showed (~/.mono/mwf_config); when that folder
+                        // is gone, it answers a name with its own message box. So it goes to the file's folder first.
+                        view.GetType().GetMethod("ChangeDirectory", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { typeof(object), typeof(string) }, null)
+                            .Invoke(view, new object[] { null, Path.GetDirectoryName(NextFile) });
                         F<ComboBox>(dialog, "fileNameComboBox").Text = NextFile;
                         NextFile = null;
                         Call(dialog, "OnClickOpenSaveButton", null, EventArgs.Empty);
